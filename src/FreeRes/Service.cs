@@ -701,20 +701,20 @@ namespace DORVOLIO.FreeRes
                 if (destinatario.ResponseTbai.ivas.Sum(a => a.cuota_re) == 0)
                 {
                     ObjectUtils.AddNewLine(ref strOutputData, "Tipo" + "   Base ".PadLeft(8) + "   IVA  ".PadLeft(8) + "   Total".PadLeft(10), true);
-                    destinatario.ResponseTbai.ivas.OrderBy(a => a.tipo_iva).ToList().ForEach(a =>
+                    foreach (var a in destinatario.ResponseTbai.ivas.OrderBy(a => a.tipo_iva))
                     {
                         ObjectUtils.AddNewLine(ref strOutputData, a.tipo_iva.Format2Num(3, 0) + ("%".PadLeft(1))
                          + a._base.Format2Num(8, 2) + a.cuota_iva.Format2Num(8, 2) + a.total.Format2Num(10, 2), true);
-                    });
+                    }
                 }
                 else
                 {
                     ObjectUtils.AddNewLine(ref strOutputData, "Tipo" + "  Base ".PadLeft(8) + " IVA ".PadLeft(7) + " REQ ".PadLeft(7) + " C.REQ".PadLeft(7) + " Total ".PadLeft(9), true);
-                    destinatario.ResponseTbai.ivas.OrderBy(a => a.tipo_iva).ToList().ForEach(a =>
+                    foreach (var a in destinatario.ResponseTbai.ivas.OrderBy(a => a.tipo_iva))
                     {
                         ObjectUtils.AddNewLine(ref strOutputData, a.tipo_iva.Format2Num(3, 0) + ("%".PadLeft(1))
                           + a._base.Format2Num(8, 2) + a.cuota_iva.Format2Num(7, 2) + (a.tipo_re.Format2Num(7, 2)) + (a.cuota_re.Format2Num(7, 2)) + a.total.Format2Num(9, 2), true);
-                    });
+                    }
                 }
                 ObjectUtils.AddNewBlankLine(ref strOutputData);
                 ObjectUtils.AddNewLine(ref strOutputData, EInvoiceCertificationMark, true);
@@ -1611,6 +1611,33 @@ WHERE OrderID in (select max(OrderID) as OrderID from Orders WHERE   (CustomerID
             res.ForEach(a => GetFacturaInfo(a));
             ListEInvoiceUUID = res.Where(a => !string.IsNullOrEmpty(a.EInvoiceUUID) && a.EInvoiceUUID != "0").Select(a => a.EInvoiceUUID).ToList();
             return res;
+        }
+        /// <summary>
+        /// 历史报表: the archived orders of the period, one row a day (月报表, IsReportHistoryByDay) or one row an order (总报表)
+        /// </summary>
+        public List<ResReport> LoadReportHistory(out List<string> ListEInvoiceUUID, ReportOptions _reportOptions = null)
+        {
+            _reportOptions = _reportOptions ?? Startup.Options;
+
+            var res = Startup.fsql.Select<Orders_hitory>()
+              .WhereIf(_reportOptions.OrderDate1 != null && !_reportOptions.IsReportMounth, a => a.OrderDate.Value.Date == _reportOptions.OrderDate1.Value.Date)
+              .WhereIf(_reportOptions.OrderDate1 != null && _reportOptions.IsReportMounth, a => a.OrderDate.Value.Month == _reportOptions.OrderDate1.Value.Month && a.OrderDate.Value.Year == _reportOptions.OrderDate1.Value.Year)
+              .WhereIf(_reportOptions.OrderDate1 == null, a => a.OrderDate.Value.Date == DateTime.Now.Date)
+              .WhereIf(_reportOptions.IsOrderListOnlyApp, a => a.CustomerID.Length > 3)
+              .ToList(a => new ResReport { TicketCount = 1 });
+
+            ListEInvoiceUUID = res.Where(a => !string.IsNullOrEmpty(a.EInvoiceUUID) && a.EInvoiceUUID != "0").Select(a => a.EInvoiceUUID).ToList();
+            if (!_reportOptions.IsReportHistoryByDay) return res;
+            return res.GroupBy(a => a.OrderDate?.Date).OrderBy(g => g.Key).Select(g => new ResReport
+            {
+                OrderDate = g.Key,
+                TicketCount = g.Count(),
+                Cash = g.Sum(a => a.Cash),
+                VISA = g.Sum(a => a.VISA),
+                PayOthers = g.Sum(a => a.PayOthers),
+                Vouchers = g.Sum(a => a.Vouchers),
+                SubTotal = g.Sum(a => a.SubTotal),
+            }).ToList();
         }
         /// <summary>
         /// 总报表统计分析

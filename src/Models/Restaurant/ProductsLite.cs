@@ -17,7 +17,7 @@ namespace DORVOLIO.Models.Restaurant
     /// </summary>
     [JsonObject(MemberSerialization.OptOut)]
     [Table(Name = "Products", DisableSyncStructure = true), Index("uk_UserCode", "UserCode", true), Index("uk_BarCode", "BarCode", true)]
-    public class ProductsLite : DataTableBase
+    public class ResProducts : DataTableBase
     {
         /// <summary>
         /// ID
