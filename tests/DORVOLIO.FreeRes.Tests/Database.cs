@@ -34,7 +34,7 @@ public abstract class Database : IDisposable
         return id;
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         SqliteConnection.ClearAllPools();
         File.Delete(_file);
