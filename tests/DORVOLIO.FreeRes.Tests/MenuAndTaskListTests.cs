@@ -65,6 +65,8 @@ public class MenuAndTaskListTests : Database
         Assert.Equal(new[] { "100", "9", "10" }, Service.GetProducts(false, null, "la", false).Select(a => a.UserCode));
         Assert.Empty(Service.GetProducts(false, null, "la", true));
         Assert.Equal(new[] { "2" }, Service.GetProducts(false, null, "Wat", true).Select(a => a.UserCode));
+        // Startup made the product codes unique.
+        Assert.ThrowsAny<Exception>(() => AddProduct("9", "Otra", postres));
     }
 
     [Fact]
