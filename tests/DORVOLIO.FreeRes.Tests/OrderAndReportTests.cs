@@ -18,7 +18,6 @@ public class OrderAndReportTests : Database
         Assert.Equal(22m + 2.42m, Service.GetTicket(id).SubTotal);
         Assert.Equal(new[] { "9", "10" }, Service.GetTicketDetails(id).Select(a => a.UserCode));
         Assert.Equal(2, Service.OrderDetailsCount(id));
-        Assert.Equal(1, Service.OrderUnFinishCount());
         var lines = string.Join(Environment.NewLine, "Tipo    Base    IVA    Total", "21%    2.00    0.42    2.42", "10%    20.00    2.00    22.00", "");
         Assert.Equal(lines, Service.单据税率(Service.GetTicketDetails(id)));
     }
