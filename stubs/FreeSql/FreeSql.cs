@@ -23,7 +23,7 @@ using TableAttribute = FreeSql.DataAnnotations.TableAttribute;
 
 namespace FreeSql
 {
-    public enum DataType { SqlServer, Sqlite }
+    public enum DataType { SqlServer }
 
     public class FreeSqlBuilder
     {
@@ -111,7 +111,7 @@ namespace FreeSql
 
         public SelectQuery<T> OrderByDescending<TMember>(Expression<Func<T, TMember>> column) => Order(column, true);
 
-        public SelectQuery<T> OrderByIf<TMember>(bool condition, Expression<Func<T, TMember>> column, bool descending = false) => condition ? Order(column, descending) : this;
+        public SelectQuery<T> OrderByIf<TMember>(bool condition, Expression<Func<T, TMember>> column) => condition ? Order(column, false) : this;
 
         private SelectQuery<T> Order<TMember>(Expression<Func<T, TMember>> column, bool descending)
         {
