@@ -80,6 +80,7 @@ namespace DORVOLIO.FreeRes
             }
             else
             {
+                return false;
             }
             return true;
         }
@@ -1058,9 +1059,9 @@ namespace DORVOLIO.FreeRes
         public string TableAddColumn(string tablename, string columnsName, string datatype, string defaultValue = "")
         {
 
-            return $@"IF NOT EXISTS (SELECT name FROM sysobjects WHERE id = ( SELECT syscolumns.cdefault FROM sysobjects 
+            return $@"IF NOT EXISTS (SELECT syscolumns.name FROM sysobjects 
                     INNER JOIN syscolumns ON sysobjects.Id = syscolumns.Id
-                        WHERE sysobjects.name = N'{tablename.TrimStart('[').TrimEnd(']')}' AND syscolumns.name = N'{columnsName}' ) )
+                        WHERE sysobjects.name = N'{tablename.TrimStart('[').TrimEnd(']')}' AND syscolumns.name = N'{columnsName}' )
                      ALTER TABLE {tablename}  ADD {columnsName} {datatype} { (string.IsNullOrEmpty(defaultValue) ? "" : "DEFAULT " + defaultValue)};";
         }
 
@@ -1134,7 +1135,7 @@ namespace DORVOLIO.FreeRes
                 }
             }
             ss.ForEach(a => a.ShipCustomerID = string.IsNullOrWhiteSpace(a.ShipCustomerID) ? "" : "* " + a.CompanyName);
-            if (_reportOptions.IsSelectCusGroup2) ss = ss.Where(a => a.ShipCustomerID != null).ToList();
+            if (_reportOptions.IsSelectCusGroup2) ss = ss.Where(a => a.ShipCustomerID != "").ToList();
             if (_reportOptions.OrderbyBusyDesk || (_reportOptions.PageLimit.HasValue && ss.Count > _reportOptions.PageLimit.Value)) ss = ss.OrderByDescending(a => a.Status).ToList();
 
             var ss_count = ss.Count; // 需要满足 pagelimit 前的总数
@@ -1439,14 +1440,14 @@ namespace DORVOLIO.FreeRes
             return OrderDetails_response;
         }
 
-        public async void 结账操作菜品数量(int productID, int quantity)
+        public async Task 结账操作菜品数量(int productID, int quantity)
         {
             await Startup.fsql.Update<DORVOLIO.Models.Restaurant.Products>()
                 .Set(a => a.UnitsOnOrder == (a.UnitsOnOrder ?? 0) + quantity)
                 .Where(a => a.ProductID == productID).ExecuteAffrowsAsync();
         }
 
-        public async void 打印后取消对应标记(int orderID, Enums.PrintType prntype)
+        public async Task 打印后取消对应标记(int orderID, Enums.PrintType prntype)
         {
             await Startup.fsql.Update<ResOrderDetails>()
               .Set(a => a.Action == "")

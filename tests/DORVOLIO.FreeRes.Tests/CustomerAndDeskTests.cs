@@ -112,6 +112,7 @@ public class CustomerAndDeskTests : Database
         Assert.Equal(new string[] { null, null, "结账中", "服务中" }, desks.DeskList.Select(a => a.Status));
         Assert.Equal(0m, desks.DeskList[2].SubTotal);
         Assert.Equal(new[] { "", "", "", "* Mesa 4" }, desks.DeskList.Select(a => a.ShipCustomerID));
+        Assert.Equal(new[] { "4" }, Service.DeskInit(new Service.MesasOptions { IsSelectCusGroup2 = true }).DeskList.Select(a => a.CustomerID));
 
         var busyFirst = Service.DeskInit(new Service.MesasOptions { OrderbyBusyDesk = true });
         Assert.Equal(new[] { "3", "4" }, busyFirst.DeskList.Take(2).Select(a => a.CustomerID).Order());

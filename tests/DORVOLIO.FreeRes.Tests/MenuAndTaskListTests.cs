@@ -70,20 +70,24 @@ public class MenuAndTaskListTests : Database
     }
 
     [Fact]
-    public void Settling_adds_to_the_units_on_order_which_list_most_first()
+    public async Task Settling_adds_to_the_units_on_order_which_list_most_first()
     {
         AddProduct("1", "Café", null);
         AddProduct("2", "Té", null);
         AddProduct("3", "Agua", null);
         var ids = Service.GetProducts(false, null, null, false).ToDictionary(a => a.UserCode, a => a.ProductID);
 
-        Service.结账操作菜品数量(ids["1"], 2);
-        Service.结账操作菜品数量(ids["2"], 3);
-        Service.结账操作菜品数量(ids["1"], 2);
+        await Service.结账操作菜品数量(ids["1"], 2);
+        await Service.结账操作菜品数量(ids["2"], 3);
+        await Service.结账操作菜品数量(ids["1"], 2);
 
         var onOrder = Service.ProductUnitsOnOrder();
         Assert.Equal(new[] { "1", "2" }, onOrder.Select(a => a.UserCode));
         Assert.Equal(new double?[] { 4, 3 }, onOrder.Select(a => a.UnitsOnOrder));
+
+        // A database error reaches the caller, who can wait for the update.
+        Startup.fsql.Ado.ExecuteNonQuery("DROP TABLE Products");
+        await Assert.ThrowsAnyAsync<Exception>(() => Service.结账操作菜品数量(ids["3"], 1));
     }
 
     [Fact]

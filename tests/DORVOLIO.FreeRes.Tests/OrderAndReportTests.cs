@@ -48,12 +48,12 @@ public class OrderAndReportTests : Database
     }
 
     [Fact]
-    public void Printing_clears_the_mark_of_the_lines_of_that_kind_only()
+    public async Task Printing_clears_the_mark_of_the_lines_of_that_kind_only()
     {
         var id = AddOrder(new ResOrders { Status = "服务中" }, Line("1", 1m, 2, action: "cook"), Line("2", 1m, 3, action: "bar"));
         var other = AddOrder(new ResOrders { Status = "服务中" }, Line("1", 1m, 1, action: "cook"));
 
-        Service.打印后取消对应标记(id, Enums.PrintType.cook);
+        await Service.打印后取消对应标记(id, Enums.PrintType.cook);
 
         var lines = Service.GetTicketDetails(id);
         Assert.Equal(("", 0m), (lines[0].Action, lines[0].PrnQty));
@@ -123,7 +123,7 @@ public class OrderAndReportTests : Database
         first.FacturaID = 7;
         AddOrder(first, Line("1", 11m, 1));
         var latest = Settled(day, "1", cash: 22m);
-        (latest.FacturaID, latest.EInvoiceNumber, latest.txtInvoice) = (7, "F1/3", "Bar Pepe SL:B12345678");
+        (latest.FacturaID, latest.EInvoiceNumber, latest.txtInvoice, latest.Vouchers) = (7, "F1/3", "Bar Pepe SL:B12345678", 6m);
         AddOrder(latest, Line("1", 11m, 1), Line("1", 11m, 1), Line("2", 3m, 2, null));
         AddOrder(Settled(day, "2", cash: 5m), Line("3", 5m, 1));
         var noCustomer = Settled(day, null, cash: 8m);
@@ -137,6 +137,8 @@ public class OrderAndReportTests : Database
         Assert.Equal(4, Service.LoadReport().ResReport.Count);
         var ticket = Service.GetTicketHitory(7);
         Assert.Equal(("1", 22m, 28m, "F1/3", "Bar Pepe SL:B12345678"), (ticket.CustomerID, ticket.Cash, ticket.SubTotal, ticket.EInvoiceNumber, ticket.txtInvoice));
+        // Its JSON, as clients read it, carries every payment amount.
+        Assert.Equal(6m, (decimal?)Newtonsoft.Json.Linq.JObject.FromObject(ticket)["Vouchers"]);
         var lines = Service.GetTicketDetailsHitory(7);
         Assert.Equal(new[] { ("1", 2, 11m), ("2", 2, 3m) }, lines.Select(a => (a.UserCode, a.Quantity, a.UnitPrice)));
         Assert.Equal(new[] { "1", "2" }, Service.ReportDayDetalis(7, true).Select(a => a.UserCode).Order());

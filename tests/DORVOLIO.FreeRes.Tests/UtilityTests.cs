@@ -17,6 +17,8 @@ public class UtilityTests
         Assert.Equal(sql, _service.添加默认值("[Orders]", "Status", "it's"));
         Assert.EndsWith("ALTER TABLE Orders  ADD Tip decimal(19,4) DEFAULT 0;", _service.TableAddColumn("Orders", "Tip", "decimal(19,4)", "0"));
         Assert.EndsWith("ALTER TABLE Orders  ADD Tip int ;", _service.TableAddColumn("Orders", "Tip", "int"));
+        // The column is added only when the table has no column of that name.
+        Assert.StartsWith("IF NOT EXISTS (SELECT syscolumns.name FROM sysobjects", _service.TableAddColumn("Orders", "Tip", "int"));
     }
 
     [Fact]

@@ -349,9 +349,9 @@ namespace DORVOLIO.Models.Restaurant
         {
             get
             {
-                // Returns an empty string, never null, when resCategories is not loaded or has no
-                // name.
-                return this.resCategories?.CategoryName ?? "";
+                // Returns the assigned name when resCategories is not loaded or has no name, and an
+                // empty string, never null, when neither is there.
+                return this.resCategories?.CategoryName ?? this.categoryName ?? "";
             }
             set { this.categoryName = value; }
         }

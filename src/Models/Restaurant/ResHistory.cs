@@ -59,7 +59,7 @@ namespace DORVOLIO.Models.Restaurant
         /// <summary>
         /// 代金券
         /// </summary>
-        [DisplayName("代金券")]
+        [JsonProperty, DisplayName("代金券")]
         public decimal? Vouchers { get; set; }
 
         /// <summary>
