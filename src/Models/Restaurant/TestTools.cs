@@ -108,6 +108,7 @@ namespace DORVOLIO.Models.Restaurant
 
                     //定义动态类（命名空间和类名），生成动态类
                     var dynamic_cls = new CodeTypeDeclaration(entity.Name + "_Dynamic");
+                    dynamic_cls.BaseTypes.Add(new CodeTypeReference(entity));
 
                     //循环添加属性
                     foreach (var prop in prop_list)
@@ -139,19 +140,21 @@ namespace DORVOLIO.Models.Restaurant
 
                     //创建代码编译实例
                     var dynamic_codeUnit = new CodeCompileUnit();
+                    dynamic_codeUnit.Namespaces.Add(dynamic_ns);
                     //导入必要的引用
                     dynamic_codeUnit.ReferencedAssemblies.Add("mscorlib.dll");
-                    // Only framework assemblies are listed. Generated types that derive from
-                    // entity types need the entity assembly to resolve.
+                    // Generated types derive from entity types, so the entity assembly is listed
+                    // beside the framework ones.
                     dynamic_codeUnit.ReferencedAssemblies.Add("System.dll");
                     dynamic_codeUnit.ReferencedAssemblies.Add("System.Core.dll");
+                    dynamic_codeUnit.ReferencedAssemblies.Add(ass.Location);
                     
 
 
                     //指定输出语言
-                    var csharp = new CSharpCodeProvider();
+                    using var csharp = new CSharpCodeProvider();
                     //开始编译
-                    var dynamic_compileResule = csharp.CompileAssemblyFromDom(new CompilerParameters());
+                    var dynamic_compileResule = csharp.CompileAssemblyFromDom(new CompilerParameters(), dynamic_codeUnit);
                     //编译错误输出
 
                     var dynamic_compileErr = dynamic_compileResule.Errors;
@@ -176,7 +179,7 @@ namespace DORVOLIO.Models.Restaurant
                         using (StringWriter sw = new StringWriter(dynamic_sb))
                         {
                             //创建相应的  转换器
-                            var provider = CodeDomProvider.CreateProvider("CSharp");
+                            using var provider = CodeDomProvider.CreateProvider("CSharp");
                             //生成
                             provider.GenerateCodeFromNamespace(dynamic_ns, sw, new CodeGeneratorOptions() { BlankLinesBetweenMembers = true });
                         }
@@ -187,7 +190,7 @@ namespace DORVOLIO.Models.Restaurant
 
                         var assembly = dynamic_compileResule.CompiledAssembly;
                         //创建一个类实例
-                         var instance = assembly.CreateInstance("Entity2_Dynamic");
+                         var instance = assembly.CreateInstance(dynamic_ns.Name + "." + dynamic_cls.Name);
                         //测试字段、属性
 
                         var entity2 = new Entity2() { Account = "!11" };
