@@ -52,6 +52,7 @@ public partial class Rservice
         string PrintGroup = "";
         int? pt = null;
         var Count = 0;
+        var printFailed = false;
         var pdlist = GetTicketCookDetails(somethins.OrderID, prntype, GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOption2));
         foreach (var pd in pdlist)
         {
@@ -102,6 +103,7 @@ public partial class Rservice
                     }
                     catch
                     {
+                        printFailed = true;
                     }
 
                     productDetails = "";
@@ -121,20 +123,16 @@ public partial class Rservice
             {
                 if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookLeft))
                 {
-                    TProductName = GetNamePart(TProductName, 1);
+                    TProductName = GetNamePart(TProductName, 0);
                 }
                 else if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookRight))
                 {
-                    TProductName = GetNamePart(TProductName, 0);
+                    TProductName = GetNamePart(TProductName, 1);
                 }
             }
 
             productDetails += TProductName;
             productDetails += NewLine;
-            // Clears the pending-print mark once per printed line. Skipping this would make the
-            // same items print again next time.
-            if (prntype != 0)
-                打印后取消对应标记(somethins.OrderID, prntype);
             //Ticket Cook 模式2 模式1
             if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOneByOne))
             {
@@ -159,12 +157,19 @@ public partial class Rservice
                 }
                 catch
                 {
+                    printFailed = true;
                 }
 
                 str += TicketCook;
                 productDetails = "";
             }
         }
+
+        // Clears the pending-print marks of this kind once the tickets went out (below, for the
+        // tickets printed after the loop). When sending one failed they stay, so the same items
+        // print again next time.
+        if (prntype != 0 && !printFailed && (!GetConfigBool(EnumsRes.ConfigKey.PrintToFile) || GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOneByOne)))
+            打印后取消对应标记(somethins.OrderID, prntype);
 
         //模式3
         if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOneByOne) == false)
@@ -234,6 +239,9 @@ public partial class Rservice
                             "9100", false, false, GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1,
                             $"{Difference} <Copia>"); //厨单Copy打印
             }
+
+            if (prntype != 0 && !printFailed && GetConfigBool(EnumsRes.ConfigKey.PrintToFile))
+                打印后取消对应标记(somethins.OrderID, prntype);
 
             // Copies are skipped when the view service is enabled and the source printer is also
             // the target. This keeps the same device from printing the ticket twice.
@@ -371,7 +379,7 @@ public partial class Rservice
             timestamp = "";
             head3_fatura = "";
         }
-        else if (invoc.Length > 0 || (somethins.InvoiceInfo != null && string.IsNullOrWhiteSpace(somethins.InvoiceInfo)))
+        else if (invoc.Length > 0 || (somethins.InvoiceInfo != null && !string.IsNullOrWhiteSpace(somethins.InvoiceInfo)))
         {
             head3_fatura =
                 GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourInvoicenumber) + FacturaID;
@@ -451,12 +459,11 @@ public partial class Rservice
             }
             else
             {
-                var pad = " ";
+                var pad = "";
                 try
                 {
-                    // pad starts as one space, and PadRight never shortens a string. So the
-                    // padding is at least one space: 20 bytes in a 32 column gives 12 spaces, but
-                    // exactly 32 bytes still gets 1.
+                    // Pads the name to the column: 20 bytes in a 32 column gives 12 spaces, and
+                    // exactly 32 bytes gets none.
                     pad = pad.PadRight(columnWidth - byteCountName, s);
                 }
                 catch

@@ -49,6 +49,9 @@ namespace DORVOLIO.FreeRes
     FROM Customers INNER JOIN
                     CusGroupName ON Customers.CusGroup = CusGroupName.CusGroupID where Customers.CustomerID = (select CustomerID from Orders where OrderID ={newAddOrderQty.OrderID})";
                 SQL_isUsePrice2 = SQL_quiry1(SQL_isUsePrice2);
+                // An order whose customer has no group returns no row, so the ordinary price is
+                // used.
+                if (SQL_isUsePrice2.Length == 0) SQL_isUsePrice2 = "UnitPrice";
 
                 // TOP(1) keeps a duplicated UserCode to a single inserted line. The action is
                 // taken from the first category print flag that is set, with cook before cookII

@@ -19,7 +19,7 @@ namespace DORVOLIO.FreeRes
         {
             string quryCategory = "";
             if (categoryID.HasValue)
-                quryCategory = $" where CategoryID={categoryID}";
+                quryCategory = $" where Products.CategoryID={categoryID}";
             //页面分组打印否
             var isPrintGroup = GetConfigBool(EnumsRes.ConfigKey.PringGroup) ? "Categories.PrintGroup," : "";
             // Used as a select expression, so it falls back to a literal null when print grouping

@@ -87,9 +87,9 @@ namespace DORVOLIO.FreeRes
             string detailsHeader = "";
             char fillChar = ' ';
             // The invoice column takes what the 23-character date and 10-character subtotal leave:
-            // 15 characters on a 48-wide printer. A half-width printer of 24 would leave a
-            // negative width.
-            int invoceChars = PrinterLineWords - 23 - 10;
+            // 15 characters on a 48-wide printer, and none on a printer narrower than 33, such as
+            // a half-width one of 24.
+            int invoceChars = Math.Max(0, PrinterLineWords - 23 - 10);
             detailsHeader += "Fecha ".PadRight(23, fillChar); detailsHeader += "Factura ".PadRight(invoceChars, fillChar);
             detailsHeader += "Subtotal".PadLeft(10, fillChar); detailsHeader += Environment.NewLine;
 
@@ -112,12 +112,11 @@ namespace DORVOLIO.FreeRes
                 }
                 else
                 {
-                    string guanjian = " ";
+                    string guanjian = "";
                     try
                     {
-                        // Pads to the column width; the leading space already in guanjian makes
-                        // the column one character wider than invoceChars when the number is
-                        // shorter.
+                        // Pads to the column width, so a number of exactly that width gets no
+                        // padding.
                         guanjian = guanjian.PadRight(invoceChars - invlen, fillChar);
 
                     }
@@ -158,11 +157,11 @@ namespace DORVOLIO.FreeRes
                 汇总 += "Tic. Res.  " + 格式化金额(日报数据.ResReportTotal.First().Vouchers) + Environment.NewLine;
             }
 
-            // Tax and base are split from the gross total with a fixed 10% rate (10/110 and
-            // 100/110), whatever rate the label prints. For a total of 110.00 this gives Iva 10.00
-            // and Base 100.00.
-            汇总 += "Iva(" + GetConfigInt(EnumsRes.ConfigKey.PrintOrder_Total_IVA, 10) + "%)   " + 格式化金额(日报数据.ResReportTotal.First().SubTotal * 10 / 110) + Environment.NewLine;
-            汇总 += "Base      " + 格式化金额(日报数据.ResReportTotal.First().SubTotal * 100 / 110) + Environment.NewLine;
+            // Tax and base are split from the gross total at the rate the label prints. At 10%, a
+            // total of 110.00 gives Iva 10.00 and Base 100.00.
+            int iva = GetConfigInt(EnumsRes.ConfigKey.PrintOrder_Total_IVA, 10);
+            汇总 += "Iva(" + iva + "%)   " + 格式化金额(日报数据.ResReportTotal.First().SubTotal * iva / (100 + iva)) + Environment.NewLine;
+            汇总 += "Base      " + 格式化金额(日报数据.ResReportTotal.First().SubTotal * 100 / (100 + iva)) + Environment.NewLine;
             汇总 += "TOTAL     " + 格式化金额(日报数据.ResReportTotal.First().SubTotal) + Environment.NewLine;
 
             ticket_txts = ticket_txt + ticket_txt3 + details + 汇总 + Environment.NewLine + footer;
@@ -278,9 +277,8 @@ namespace DORVOLIO.FreeRes
                     {
                         //II
                         isInvoiceII = true;
-                        // In single-invoice mode an existing invoice counts only when it also
-                        // carries a label; outside printed second-invoice mode isgned stays null,
-                        // so the order is treated as not yet invoiced.
+                        // In printed second-invoice mode an existing invoice counts only when it
+                        // also carries a label.
                         isgned = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
                                                 .Where(a => a.OrderID == OrderID && a.FacturaID > 0 && a.InvoiceLabel.Length > 0)
                                                 .First(a => a.FacturaID);
@@ -289,6 +287,12 @@ namespace DORVOLIO.FreeRes
                         // the statement valid. The result is either empty or a leading
                         // ",InvoiceLabel='...'" fragment appended to the SET list.
                         strInvoiceII = (isInvoiceII ? ",InvoiceLabel='" + (strInvoiceII ?? "").Replace("'", "''") + "'" : "");
+                    }
+                    else
+                    {
+                        isgned = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
+                                                .Where(a => a.OrderID == OrderID && a.FacturaID > 0)
+                                                .First(a => a.FacturaID);
                     }
                 }
                 else
@@ -320,8 +324,8 @@ namespace DORVOLIO.FreeRes
                     }
                 }
 
-                // Albaran stays 0 unless the unlabelled branch below assigns it; on the
-                // delivery-note path it is written as 0 because that path never computes it.
+                // Albaran is computed only by the unlabelled invoice branch below, which does not
+                // write it; the delivery-note path computes its number inside its UPDATE.
                 int? Albaran = 0;
 
                 int? AlbaranOld = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
@@ -352,7 +356,7 @@ namespace DORVOLIO.FreeRes
                         if (isInvoiceII)
                         {
                             //II
-                            newFID = 1 + Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>().Max(a => a.FacturaID ?? 0);
+                            newFID = 1 + Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>().Where(a => a.InvoiceLabel.Length > 0).Max(a => a.FacturaID ?? 0);
                         }
                         else
                         {
@@ -364,14 +368,17 @@ namespace DORVOLIO.FreeRes
                         Startup.fsql.Update<ResOrders>().Set(a => a.FacturaID == newFID).Where(a => a.OrderID == OrderID).ExecuteAffrows();
 
                         // 在传打印服务器前先写入ID，防止回写时出现进程抢占情况
-                        SQL_quiry1(string.Format("Update Orders set FacturaID=({0}) {1} where OrderID={2}", newFID, strInvoiceII, OrderID));
+                        // The number is taken again inside the UPDATE, over the other orders of the
+                        // series, so two terminals that read the same maximum above do not both
+                        // write it.
+                        SQL_quiry1(string.Format("Update Orders set FacturaID=(SELECT case when max(FacturaID) is null then 0 else max(FacturaID) end +1 FROM Orders where OrderID<>{2}{0}) {1} where OrderID={2}", isInvoiceII ? " and DATALENGTH(InvoiceLabel)>0" : "", strInvoiceII, OrderID));
                         // True means an invoice number was assigned by this call; every other
                         // outcome, including any exception, returns false.
                         return true;
                     }
                     else
                     {
-                        SQL_quiry1(string.Format("Update Orders set AlbaranID=({0}) where OrderID={1}", Albaran, OrderID));
+                        SQL_quiry1(string.Format("Update Orders set AlbaranID=(SELECT case when max(AlbaranID) is null then 0 else max(AlbaranID) end +1 FROM Orders) where OrderID={0}", OrderID));
 
                     }
 
