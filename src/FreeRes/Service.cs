@@ -23,10 +23,9 @@ namespace DORVOLIO.FreeRes
 
         public List<DORVOLIO.Models.Restaurant.CusGroupName> GetCusGroupInit()
         {
-            var ss = Startup.fsql.Select<DORVOLIO.Models.Restaurant.CusGroupName>()
+            return Startup.fsql.Select<DORVOLIO.Models.Restaurant.CusGroupName>()
                 .Where(a => a.CusGroupname != "" && a.CusGroupname != "隐藏")
                 .ToList();
-            return ss;
         }
         public List<CustomerGroupDto> CustomerGroupRefresh(int? PageLimit = null)
         {
@@ -101,9 +100,7 @@ namespace DORVOLIO.FreeRes
 
             string token = "";
 
-            string res = await _restService.fetch(urlTicketBAI + "/factura/alta", data, "POST", "application/json", "access-token", token);
-
-            return res;
+            return await _restService.fetch(urlTicketBAI + "/factura/alta", data, "POST", "application/json", "access-token", token);
         }
         /// <summary>
         /// 作废发票
@@ -115,9 +112,7 @@ namespace DORVOLIO.FreeRes
 
             string token = "";
 
-            string res = await _restService.fetch(urlTicketBAI + "/factura/anulacion", data, "POST", "application/json", "access-token", token);
-
-            return res;
+            return await _restService.fetch(urlTicketBAI + "/factura/anulacion", data, "POST", "application/json", "access-token", token);
         }
 
 
@@ -131,9 +126,7 @@ namespace DORVOLIO.FreeRes
 
             string token = "";
 
-            string res = await _restService.fetch(urlTicketBAI + "/verificacion_presencial", data, "POST", "application/json", "access-token", token);
-
-            return res;
+            return await _restService.fetch(urlTicketBAI + "/verificacion_presencial", data, "POST", "application/json", "access-token", token);
         }
 
         /// <summary>
@@ -146,9 +139,7 @@ namespace DORVOLIO.FreeRes
 
             string token = "";
 
-            string res = await _restService.fetch(urlTicketBAI + "/factura/datos", data, "POST", "application/json", "access-token", token);
-
-            return res;
+            return await _restService.fetch(urlTicketBAI + "/factura/datos", data, "POST", "application/json", "access-token", token);
         }
 
 
@@ -163,32 +154,27 @@ namespace DORVOLIO.FreeRes
 
             string token = "";
 
-            string res = await _restService.fetch(urlTicketBAI + "/comprobar_nif", data, "POST", "text/plain", "access-token", token);
-
-            return res;
+            return await _restService.fetch(urlTicketBAI + "/comprobar_nif", data, "POST", "text/plain", "access-token", token);
         }
 
         public E_Invoice 查询TicketBAI_不含退单(int OrderID)
         {
-            var OrderIDCore = Startup.fsql.Select<E_Invoice>()
+            return Startup.fsql.Select<E_Invoice>()
  .Where(a => a.OrderID == OrderID && a.CustomerName != "Retorno")
     .OrderByDescending(a => a.ID).First();
-            return OrderIDCore;
         }
 
         public List<E_Invoice> 查询TicketBAI(int OrderID)
         {
-            var OrderIDCore = Startup.fsql.Select<E_Invoice>()
+            return Startup.fsql.Select<E_Invoice>()
  .Where(a => a.OrderID == OrderID)
     .OrderBy(a => a.ID).ToList();
-            return OrderIDCore;
         }
         public string 查询电子发票EInvoiceUUID(int OrderID)
         {
-            var OrderIDCore = Startup.fsql.Select<ResOrders>()
+            return Startup.fsql.Select<ResOrders>()
  .Where(a => a.OrderID == OrderID)
            .ToList(a => a.EInvoiceUUID).First();
-            return OrderIDCore;
         }
 
       
@@ -524,7 +510,7 @@ namespace DORVOLIO.FreeRes
                         numero = res.factura.numero.ToString(),
                         Error = res.factura.estado,
                     };
-                    long id = Startup.fsql.Insert<E_Invoice>()
+                    Startup.fsql.Insert<E_Invoice>()
                   .AppendData(e_Invoice).ExecuteIdentity();
 
                     Console.WriteLine(json.Orange());
@@ -814,24 +800,20 @@ namespace DORVOLIO.FreeRes
 
         public ConfigLite GetTop1User()
         {
-            var ss = Startup.fsql.Select<ConfigLite>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).First();
-            return ss;
+            return Startup.fsql.Select<ConfigLite>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).First();
         }
 
         public List<ConfigLite> GetUser()
         {
-            var ss = Startup.fsql.Select<ConfigLite>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).ToList();
-            return ss;
+            return Startup.fsql.Select<ConfigLite>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).ToList();
         }
         public List<ConfigNameOnly> GetUserNameOnly()
         {
-            var ss = Startup.fsql.Select<ConfigNameOnly>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).ToList();
-            return ss;
+            return Startup.fsql.Select<ConfigNameOnly>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).ToList();
         }
         public List<ConfigNameRes> GetUserRes()
         {
-            var ss = Startup.fsql.Select<ConfigNameRes>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).ToList();
-            return ss;
+            return Startup.fsql.Select<ConfigNameRes>().Where(a => a.User_hide == false).OrderBy(a => a.EmployeeID).ToList();
         }
 
         public long UpdateUserRes(ConfigNameRes item)
@@ -888,14 +870,12 @@ namespace DORVOLIO.FreeRes
 
         public TaskList GetTop1TaskList()
         {
-            var ss = Startup.fsql.Select<TaskList>().Where(a => a.Code == null).OrderBy(a => a.ID).First();
-            return ss;
+            return Startup.fsql.Select<TaskList>().Where(a => a.Code == null).OrderBy(a => a.ID).First();
         }
 
         public List<TaskList> GetTaskList()
         {
-            var ss = Startup.fsql.Select<TaskList>().Where(a => a.Code == null).OrderBy(a => a.ID).ToList();
-            return ss;
+            return Startup.fsql.Select<TaskList>().Where(a => a.Code == null).OrderBy(a => a.ID).ToList();
         }
         // ========= 秘 钥 ==========
         public static string PP2012
@@ -956,17 +936,15 @@ namespace DORVOLIO.FreeRes
         /// <returns></returns>
         public List<configWeb> LoadConfigs(string search = null)
         {
-            var ss = Startup.fsql.Select<configWeb>().Where(a => a.Descr != "" && a.keyname != "km800" && a.keyname != "ExpiredDate")
+            return Startup.fsql.Select<configWeb>().Where(a => a.Descr != "" && a.keyname != "km800" && a.keyname != "ExpiredDate")
                 .WhereIf(!string.IsNullOrWhiteSpace(search) && search.Length > 0, a => a.Descr.Contains(search) || a.kevalue.Contains(search) || a.keyname.Contains(search))
                 .OrderByIf(!string.IsNullOrWhiteSpace(search), a => a.Descr)
                 .OrderByIf(string.IsNullOrWhiteSpace(search), a => a.ID).ToList();
-            return ss;
         }
 
         public List<configWebLite> LoadConfigsLite()
         {
-            var ss = Startup.fsql.Select<configWebLite>().ToList();
-            return ss;
+            return Startup.fsql.Select<configWebLite>().ToList();
         }
 
         public JObject LoadCfgs2Json()
@@ -1099,8 +1077,7 @@ namespace DORVOLIO.FreeRes
                .OrderBy(a => a.CustomerID);
 
             if (_reportOptions.PageLimit.HasValue) p = p.Limit(_reportOptions.PageLimit.Value);
-            var ss = p.ToList();
-            return ss;
+            return p.ToList();
         }
 
         public DeskRes DeskInit(MesasOptions _reportOptions)
@@ -1140,12 +1117,11 @@ namespace DORVOLIO.FreeRes
 
             var ss_count = ss.Count; // 需要满足 pagelimit 前的总数
             if (_reportOptions.PageLimit.HasValue) ss = ss.Take(_reportOptions.PageLimit.Value).ToList();
-            var Res = new DeskRes()
+            return new DeskRes()
             {
                 DeskList = ss,
                 DeskConut = ss_count
             };
-            return Res;
         }
 
         public int TestAddCustomers()
@@ -1155,8 +1131,8 @@ namespace DORVOLIO.FreeRes
 
             for (int i = 0; i < 1000; i++)
             {
-                string id2 = (Convert.ToInt32(id) + i).ToString(); ;
-                string tel = (888800000 + Convert.ToInt32(id) + i).ToString();
+                string id2 = (id + i).ToString();
+                string tel = (888800000 + id + i).ToString();
                 var a1 = new ResCustomersLite
                 {
                     username = id2,
@@ -1174,8 +1150,7 @@ namespace DORVOLIO.FreeRes
                 customers.Add(a1);
             }
 
-            var ss = Startup.fsql.Insert<ResCustomersLite>().AppendData(customers).ExecuteAffrows();
-            return ss;
+            return Startup.fsql.Insert<ResCustomersLite>().AppendData(customers).ExecuteAffrows();
         }
 
         /// <summary>
@@ -1223,8 +1198,7 @@ namespace DORVOLIO.FreeRes
         /// <returns></returns>
         public List<ResCategories> LoadCategories()
         {
-            var ss = Startup.fsql.Select<ResCategories>().OrderBy(a => a.PrintGroup).OrderBy(a => a.CategoryID).ToList();
-            return ss;
+            return Startup.fsql.Select<ResCategories>().OrderBy(a => a.PrintGroup).OrderBy(a => a.CategoryID).ToList();
         }
 
         /// <summary>
@@ -1311,8 +1285,7 @@ namespace DORVOLIO.FreeRes
 
         public List<ResProducts> ProductUnitsOnOrder()
         {
-            var ss = Startup.fsql.Select<ResProducts>().Where(a => (a.UnitsOnOrder ?? 0) > 0).OrderByDescending(a => a.UnitsOnOrder).ToList();
-            return ss;
+            return Startup.fsql.Select<ResProducts>().Where(a => (a.UnitsOnOrder ?? 0) > 0).OrderByDescending(a => a.UnitsOnOrder).ToList();
         }
 
         public class ProductsOptions
@@ -1399,11 +1372,9 @@ namespace DORVOLIO.FreeRes
 
         public ResOrders GetTicket(int prnOrderID)
         {
-            var Order_response = Startup.fsql.Select<ResOrders>()
+            return Startup.fsql.Select<ResOrders>()
             .Where(a => a.OrderID == prnOrderID)
                 .First();
-
-            return Order_response;
         }
 
         public List<ResOrderDetails> GetTicketDetails(int prnOrderID)
@@ -1426,18 +1397,15 @@ namespace DORVOLIO.FreeRes
 
         public Orders_hitory GetTicketHitory(int prnOrderID)
         {
-            var Order_response = Startup.fsql.Select<Orders_hitory>()
+            return Startup.fsql.Select<Orders_hitory>()
             .Where(a => a.FacturaID == prnOrderID)
                 .First();
-
-            return Order_response;
         }
 
         public List<Orders_hitory_Details> GetTicketDetailsHitory(int prnOrderID)
         {
-            var OrderDetails_response = Startup.fsql.Select<Orders_hitory_Details>()
+            return Startup.fsql.Select<Orders_hitory_Details>()
                 .Where(a => a.OrderID == prnOrderID).OrderBy(a => a.UserCode.Length).OrderBy(a => a.UserCode).ToList();
-            return OrderDetails_response;
         }
 
         public async Task 结账操作菜品数量(int productID, int quantity)
@@ -1451,7 +1419,7 @@ namespace DORVOLIO.FreeRes
         {
             await Startup.fsql.Update<ResOrderDetails>()
               .Set(a => a.Action == "")
-              .Set(a => a.PrnQty == (decimal?)(decimal)(int)0)
+              .Set(a => a.PrnQty == 0)
               .Where(a => a.OrderID == orderID && a.Action == prntype.ToString()).ExecuteAffrowsAsync();
         }
 
@@ -1534,26 +1502,24 @@ WHERE OrderID in (select max(OrderID) as OrderID from Orders WHERE   (CustomerID
             if (_reportOptions.IsReportHistory)
             {
                 var res = LoadReportHistory(out var ListEInvoiceUUID, _reportOptions);
-                var tmp = new ResReportFull
+                return new ResReportFull
                 {
                     报表类型 = _reportOptions.IsReportHistoryByDay ? 报表类型.月报表 : 报表类型.总报表,
                     ResReport = res,
                     ResReportTotal = new List<ResReportTotal> { ReportTotal(res) },
                     IvaDetalles = 处理IvaDetalles(ListEInvoiceUUID),
                 };
-                return tmp;
             }
             else
             {
                 var res = LoadReportDay(out var ListEInvoiceUUID, _reportOptions);
-                var tmp = new ResReportFull
+                return new ResReportFull
                 {
                     报表类型 = 报表类型.日报表,
                     ResReport = res,
                     ResReportTotal = new List<ResReportTotal> { ReportTotal(res) },
                     IvaDetalles = 处理IvaDetalles(ListEInvoiceUUID),
                 };
-                return tmp;
             }
         }
 
@@ -1647,7 +1613,7 @@ WHERE OrderID in (select max(OrderID) as OrderID from Orders WHERE   (CustomerID
         /// <returns></returns>
         public ResReportTotal ReportTotal(List<ResReport> report)
         {
-            var tmp = new ResReportTotal
+            return new ResReportTotal
             {
                 TicketCount = report.Sum(a => a.TicketCount),
                 Cash = report.Sum(a => a.Cash),
@@ -1656,7 +1622,6 @@ WHERE OrderID in (select max(OrderID) as OrderID from Orders WHERE   (CustomerID
                 Vouchers = report.Sum(a => a.Vouchers),
                 SubTotal = report.Sum(a => a.SubTotal),
             };
-            return tmp;
         }
 
         public List<Orders_hitory_Details> ReportDayDetalis(int orderID, bool isReportHistory)
@@ -1676,8 +1641,7 @@ WHERE OrderID in (select max(OrderID) as OrderID from Orders WHERE   (CustomerID
         public DataTable GenericToDataTable<T>(IList<T> list)
         {
             var json = JsonConvert.SerializeObject(list);
-            var dataTable = (DataTable)JsonConvert.DeserializeObject(json, (typeof(DataTable)));
-            return dataTable;
+            return (DataTable)JsonConvert.DeserializeObject(json, typeof(DataTable));
         }
 
         /// <summary>
@@ -1689,8 +1653,7 @@ WHERE OrderID in (select max(OrderID) as OrderID from Orders WHERE   (CustomerID
         public IList<T> DataTableToGeneric<T>(DataTable dt)
         {
             string jsonStr = JsonConvert.SerializeObject(dt);
-            IList<T> result = JsonConvert.DeserializeObject<IList<T>>(jsonStr);
-            return result;
+            return JsonConvert.DeserializeObject<IList<T>>(jsonStr);
         }
         #endregion
 

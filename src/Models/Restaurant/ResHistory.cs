@@ -219,7 +219,7 @@ namespace DORVOLIO.Models.Restaurant
         [JsonProperty, Column(IsIgnore = true), DisplayName("税额")]
         public decimal BaseTotal
         {
-            get => Quantity * (UnitPrice * Convert.ToDecimal(Convert.ToDouble(1) / (1 + ((double?)Tax ?? 0.10)))) * (100 - Convert.ToDecimal(Discount)) / 100;
+            get => Quantity * (UnitPrice * Convert.ToDecimal(1 / (1 + ((double?)Tax ?? 0.10)))) * (100 - Convert.ToDecimal(Discount)) / 100;
             set => SetProperty(ref _BaseTotal, value);
         }
 

@@ -29,9 +29,9 @@ namespace DORVOLIO.Models.Restaurant
         public static IEnumerable<PropertyChangelog<T>> GetPropertyLogs<T>(this T oldObj, T newObj, string propertyName = null)
         {
             // Results are collected here first and filtered by propertyName only at the end.
-            var propertys = (IList<PropertyChangelog<T>>)new List<PropertyChangelog<T>>();
+            var propertys = new List<PropertyChangelog<T>>();
             
-            var tempMonitorList = (IList<PropertyInfo>)new List<PropertyInfo>();
+            var tempMonitorList = new List<PropertyInfo>();
 
 
             var propInfo_attr = typeof(PropertyChangeTrackingAttribute);
@@ -78,9 +78,8 @@ namespace DORVOLIO.Models.Restaurant
 
             // Where is lazy, so the filter runs again every time the result is enumerated. A null
             // or empty propertyName returns every change.
-            var result = string.IsNullOrEmpty(propertyName) ? propertys : propertys.Where(i => 
+            return string.IsNullOrEmpty(propertyName) ? propertys : propertys.Where(i => 
                 i.PropertyName.Equals(propertyName)); 
-            return result;
         }
         
         /// <summary>
