@@ -26,10 +26,10 @@ namespace DORVOLIO.FreeRes
             if (cnt.IsNum() && ToInt(cnt) > 0)
                 for (int i = 0; i <= Convert.ToInt32(cnt) - 1; i++)
                 {
-                    var aa = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\usbprint\Enum", i.ToString(), "0")?.ToString();
+                    var port = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\usbprint\Enum", i.ToString(), "0")?.ToString();
                     // An enumerated entry that cannot be read still takes a slot, added as an
                     // empty string.
-                    LocalPorts.Add(aa ?? "");
+                    LocalPorts.Add(port ?? "");
                 }
             LocalPorts.AddRange(SerialPort.GetPortNames());
             return LocalPorts;

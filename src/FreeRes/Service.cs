@@ -453,8 +453,8 @@ namespace DORVOLIO.FreeRes
             try
             {
         
-                E_Invoice destinatario = 查询TicketBAI_不含退单(OrderID);
-                if (!(destinatario?.ResponseTbai != null && destinatario?.ResponseTbai?.ErrorCode == 0))
+                E_Invoice issuedInvoice = 查询TicketBAI_不含退单(OrderID);
+                if (!(issuedInvoice?.ResponseTbai != null && issuedInvoice?.ResponseTbai?.ErrorCode == 0))
                 {
                     return new TicketBAI.FormatoRetornoRespone
                     {
@@ -473,9 +473,9 @@ namespace DORVOLIO.FreeRes
                     },
                     factura = new TicketBAI.FacturasAlta.FacturaInfo()
                     {
-                        serie = destinatario.serie,
-                        numero = Convert.ToInt32(destinatario.numero),
-                        fecha = destinatario.ResponseTbai.factura.fecha,
+                        serie = issuedInvoice.serie,
+                        numero = Convert.ToInt32(issuedInvoice.numero),
+                        fecha = issuedInvoice.ResponseTbai.factura.fecha,
                     }
 
                 };
@@ -547,8 +547,8 @@ namespace DORVOLIO.FreeRes
         {
             try
             {
-                E_Invoice destinatario = 查询TicketBAI_不含退单(OrderID);
-                if (destinatario?.ResponseTbai != null && destinatario?.ResponseTbai?.ErrorCode == 0) { }
+                E_Invoice issuedInvoice = 查询TicketBAI_不含退单(OrderID);
+                if (issuedInvoice?.ResponseTbai != null && issuedInvoice?.ResponseTbai?.ErrorCode == 0) { }
                 else
                 {
                     return new TicketBAI.FacturaExistRespone
@@ -568,9 +568,9 @@ namespace DORVOLIO.FreeRes
                     },
                     factura = new TicketBAI.FacturasAlta.FacturaInfo()
                     {
-                        serie = destinatario.serie,
-                        numero = Convert.ToInt32(destinatario.numero),
-                        fecha = destinatario.ResponseTbai.factura.fecha,
+                        serie = issuedInvoice.serie,
+                        numero = Convert.ToInt32(issuedInvoice.numero),
+                        fecha = issuedInvoice.ResponseTbai.factura.fecha,
                     }
 
                 };
@@ -672,23 +672,23 @@ namespace DORVOLIO.FreeRes
         /// <param name="OrderID"></param>
         public void 处理票号(ref string strOutputData, int OrderID, ref string guidsn2, ref string UUID, string EInvoiceCertificationMark = null)
         {
-            E_Invoice destinatario = 查询TicketBAI_不含退单(OrderID);
+            E_Invoice issuedInvoice = 查询TicketBAI_不含退单(OrderID);
 
-            if (destinatario?.ResponseTbai != null && destinatario?.ResponseTbai?.ErrorCode == 0)
+            if (issuedInvoice?.ResponseTbai != null && issuedInvoice?.ResponseTbai?.ErrorCode == 0)
             {
-                UUID = destinatario.UUID;
-                guidsn2 = destinatario.Url;
+                UUID = issuedInvoice.UUID;
+                guidsn2 = issuedInvoice.Url;
 
                 #region 发票
-                ObjectUtils.AddNewLine(ref strOutputData, destinatario.IsTicket ? " - Factura Simplificada - " : " - Factura - ", true);
-                ObjectUtils.AddNewLine(ref strOutputData, "Numero de factura : " + destinatario.serie + "/" + destinatario.numero, true);
-                ObjectUtils.AddNewLine(ref strOutputData, "Fecha de factura : " + destinatario.ResponseTbai.factura.fecha + " " + destinatario.ResponseTbai.factura.hora, true);
+                ObjectUtils.AddNewLine(ref strOutputData, issuedInvoice.IsTicket ? " - Factura Simplificada - " : " - Factura - ", true);
+                ObjectUtils.AddNewLine(ref strOutputData, "Numero de factura : " + issuedInvoice.serie + "/" + issuedInvoice.numero, true);
+                ObjectUtils.AddNewLine(ref strOutputData, "Fecha de factura : " + issuedInvoice.ResponseTbai.factura.fecha + " " + issuedInvoice.ResponseTbai.factura.hora, true);
                 ObjectUtils.AddNewBlankLine(ref strOutputData);
 
-                if (destinatario.ResponseTbai.ivas.Sum(a => a.cuota_re) == 0)
+                if (issuedInvoice.ResponseTbai.ivas.Sum(a => a.cuota_re) == 0)
                 {
                     ObjectUtils.AddNewLine(ref strOutputData, "Tipo" + "   Base ".PadLeft(8) + "   IVA  ".PadLeft(8) + "   Total".PadLeft(10), true);
-                    foreach (var a in destinatario.ResponseTbai.ivas.OrderBy(a => a.tipo_iva))
+                    foreach (var a in issuedInvoice.ResponseTbai.ivas.OrderBy(a => a.tipo_iva))
                     {
                         ObjectUtils.AddNewLine(ref strOutputData, a.tipo_iva.Format2Num(3, 0) + ("%".PadLeft(1))
                          + a._base.Format2Num(8, 2) + a.cuota_iva.Format2Num(8, 2) + a.total.Format2Num(10, 2), true);
@@ -697,7 +697,7 @@ namespace DORVOLIO.FreeRes
                 else
                 {
                     ObjectUtils.AddNewLine(ref strOutputData, "Tipo" + "  Base ".PadLeft(8) + " IVA ".PadLeft(7) + " REQ ".PadLeft(7) + " C.REQ".PadLeft(7) + " Total ".PadLeft(9), true);
-                    foreach (var a in destinatario.ResponseTbai.ivas.OrderBy(a => a.tipo_iva))
+                    foreach (var a in issuedInvoice.ResponseTbai.ivas.OrderBy(a => a.tipo_iva))
                     {
                         ObjectUtils.AddNewLine(ref strOutputData, a.tipo_iva.Format2Num(3, 0) + ("%".PadLeft(1))
                           + a._base.Format2Num(8, 2) + a.cuota_iva.Format2Num(7, 2) + (a.tipo_re.Format2Num(7, 2)) + (a.cuota_re.Format2Num(7, 2)) + a.total.Format2Num(9, 2), true);
@@ -1006,9 +1006,9 @@ namespace DORVOLIO.FreeRes
         public string GetConfig(string keyname)
         {
 
-            var ss = Startup.fsql.Select<configWebLite>().Where(a => a.keyname == keyname).Take(1).ToList(a => a.kevalue);
-            if (ss.Any())
-                return ss.First();
+            var values = Startup.fsql.Select<configWebLite>().Where(a => a.keyname == keyname).Take(1).ToList(a => a.kevalue);
+            if (values.Any())
+                return values.First();
             return null;
         }
 
@@ -1096,31 +1096,31 @@ namespace DORVOLIO.FreeRes
                 .OrderBy(a => a.CustomerID.Length)
                 .OrderBy(a => a.CustomerID);
 
-            var ss = dbTable.ToList();
+            var desks = dbTable.ToList();
 
-            foreach (var ordersDto2 in ordersDto.Where(a => a.CustomerID != null))
+            foreach (var openOrder in ordersDto.Where(a => a.CustomerID != null))
             {
-                var a = ss.FirstOrDefault(b => b.CustomerID.Equals(ordersDto2.CustomerID));
+                var a = desks.FirstOrDefault(b => b.CustomerID.Equals(openOrder.CustomerID));
                 if (a != null)
                 {
-                    a.Status = ordersDto2.Status;
-                    a.OrderID = ordersDto2.OrderID;
-                    a.RequiredDate = ordersDto2.RequiredDate;
-                    a.ShipType = ordersDto2.ShipType;
-                    a.SubTotal = ordersDto2.SubTotal ?? 0; // 金额0的情况下也能显示
-                    a.ShipCustomerID = ordersDto2.ShipCustomerID;
+                    a.Status = openOrder.Status;
+                    a.OrderID = openOrder.OrderID;
+                    a.RequiredDate = openOrder.RequiredDate;
+                    a.ShipType = openOrder.ShipType;
+                    a.SubTotal = openOrder.SubTotal ?? 0; // 金额0的情况下也能显示
+                    a.ShipCustomerID = openOrder.ShipCustomerID;
                 }
             }
-            ss.ForEach(a => a.ShipCustomerID = string.IsNullOrWhiteSpace(a.ShipCustomerID) ? "" : "* " + a.CompanyName);
-            if (_reportOptions.IsSelectCusGroup2) ss = ss.Where(a => a.ShipCustomerID != "").ToList();
-            if (_reportOptions.OrderbyBusyDesk || (_reportOptions.PageLimit.HasValue && ss.Count > _reportOptions.PageLimit.Value)) ss = ss.OrderByDescending(a => a.Status).ToList();
+            desks.ForEach(a => a.ShipCustomerID = string.IsNullOrWhiteSpace(a.ShipCustomerID) ? "" : "* " + a.CompanyName);
+            if (_reportOptions.IsSelectCusGroup2) desks = desks.Where(a => a.ShipCustomerID != "").ToList();
+            if (_reportOptions.OrderbyBusyDesk || (_reportOptions.PageLimit.HasValue && desks.Count > _reportOptions.PageLimit.Value)) desks = desks.OrderByDescending(a => a.Status).ToList();
 
-            var ss_count = ss.Count; // 需要满足 pagelimit 前的总数
-            if (_reportOptions.PageLimit.HasValue) ss = ss.Take(_reportOptions.PageLimit.Value).ToList();
+            var deskCount = desks.Count; // 需要满足 pagelimit 前的总数
+            if (_reportOptions.PageLimit.HasValue) desks = desks.Take(_reportOptions.PageLimit.Value).ToList();
             return new DeskRes()
             {
-                DeskList = ss,
-                DeskConut = ss_count
+                DeskList = desks,
+                DeskConut = deskCount
             };
         }
 
@@ -1238,15 +1238,15 @@ namespace DORVOLIO.FreeRes
         /// <returns></returns>
         public List<ResProducts> GetProducts(bool enablePhoto, int? EditCategoryID, string search, bool searchWithPrix)
         {
-            var ss = Startup.fsql.Select<ResProducts>()
+            var products = Startup.fsql.Select<ResProducts>()
                 .Include(a => a.resCategories)
                 .WhereIf(EditCategoryID != -1 && EditCategoryID.HasValue, a => a.CategoryID == EditCategoryID)
                 .WhereIf(!string.IsNullOrWhiteSpace(search) && !searchWithPrix, a => a.UserCode.Contains(search) || a.ProductName.Contains(search) || a.ProductName2.Contains(search))
                 .WhereIf(!string.IsNullOrWhiteSpace(search) && searchWithPrix, a => a.UserCode.StartsWith(search) || a.ProductName.StartsWith(search) || a.ProductName2.StartsWith(search))
                 .OrderBy(a => a.resCategories.PrintGroup).OrderBy(a => a.resCategories.CategoryID).OrderBy(a => a.UserCode.Length).OrderBy(a => a.UserCode)
                 .ToList();
-            if (!enablePhoto) ss.ForEach(a => a.Picture = "");
-            return ss;
+            if (!enablePhoto) products.ForEach(a => a.Picture = "");
+            return products;
         }
 
         /// <summary>
@@ -1426,26 +1426,26 @@ namespace DORVOLIO.FreeRes
 
         public string 单据税率(List<ResOrderDetails> items)
         {
-            var e = items.GroupBy(a => a.Tax).Select(g => ((g.Key ?? 0.1) * 100d).ToString("N0") + "%    " + g.Sum(a => a.BaseTotal).ToString("N2") + "    " + g.Sum(a => a.TaxTotal).ToString("N2") + "    " + g.Sum(a => a.Total).ToString("N2"))
+            var rateLines = items.GroupBy(a => a.Tax).Select(g => ((g.Key ?? 0.1) * 100d).ToString("N0") + "%    " + g.Sum(a => a.BaseTotal).ToString("N2") + "    " + g.Sum(a => a.TaxTotal).ToString("N2") + "    " + g.Sum(a => a.Total).ToString("N2"))
       .ToList();
-            string Line1 = "Tipo    Base    IVA    Total" + Environment.NewLine;
-            e.ForEach(a =>
+            string text = "Tipo    Base    IVA    Total" + Environment.NewLine;
+            rateLines.ForEach(a =>
             {
-                Line1 = $"{Line1}{a}{Environment.NewLine}";
+                text = $"{text}{a}{Environment.NewLine}";
             });
-            return Line1;
+            return text;
         }
 
         public string 单据税率(List<Orders_hitory_Details> items)
         {
-            var e = items.GroupBy(a => a.Tax).Select(g => ((g.Key ?? 0.1) * 100d).ToString("N0") + "%    " + g.Sum(a => a.BaseTotal).ToString("N2") + "    " + g.Sum(a => a.TaxTotal).ToString("N2") + "    " + g.Sum(a => a.Total).ToString("N2"))
+            var rateLines = items.GroupBy(a => a.Tax).Select(g => ((g.Key ?? 0.1) * 100d).ToString("N0") + "%    " + g.Sum(a => a.BaseTotal).ToString("N2") + "    " + g.Sum(a => a.TaxTotal).ToString("N2") + "    " + g.Sum(a => a.Total).ToString("N2"))
       .ToList();
-            string Line1 = "Tipo    Base    IVA    Total" + Environment.NewLine;
-            e.ForEach(a =>
+            string text = "Tipo    Base    IVA    Total" + Environment.NewLine;
+            rateLines.ForEach(a =>
             {
-                Line1 = $"{Line1}{a}{Environment.NewLine}";
+                text = $"{text}{a}{Environment.NewLine}";
             });
-            return Line1;
+            return text;
         }
 
         public long OrderUnFinishCount()
