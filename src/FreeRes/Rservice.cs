@@ -21,7 +21,7 @@ public partial class Rservice
     /// group n goes to the "PrinterA{n}" config. With PrnTicketCookOneByOne every item becomes its
     /// own ticket.
     /// </summary>
-    public string PrintoneBig(EnumsRes.PrintType prntype, PrintOptions somethins, Func<string, string?, string?, bool>? 打印预览)
+    public string PrintoneBig(EnumsRes.PrintType prntype, PrintOptions 打印选项, Func<string, string?, string?, bool>? 打印预览)
     {
         var FootNvLogo = "";
         var str = "";
@@ -33,10 +33,10 @@ public partial class Rservice
         var dash = "=".PadRight(CN, '=') + NewLine;
         var dash2 = "-".PadRight(CN, '-') + NewLine;
 
-        var head_printNoA = GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourOrderNumber) + somethins.OrderID + NewLine;
+        var head_printNoA = GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourOrderNumber) + 打印选项.OrderID + NewLine;
         string head2 = null;
-        if (somethins.Head != null) head_printNoA = somethins.Head + NewLine;
-        抬头客户资料(somethins, dash2, ref head2);
+        if (打印选项.Head != null) head_printNoA = 打印选项.Head + NewLine;
+        抬头客户资料(打印选项, dash2, ref head2);
 
         var shortTime = Now.ToString("HH:mm:ss");
         var line2 = GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourTime) + shortTime;
@@ -53,7 +53,7 @@ public partial class Rservice
         int? pt = null;
         var Count = 0;
         var printFailed = false;
-        var pdlist = GetTicketCookDetails(somethins.OrderID, prntype, GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOption2));
+        var pdlist = GetTicketCookDetails(打印选项.OrderID, prntype, GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOption2));
         foreach (var pd in pdlist)
         {
             // Puts a blank line between print groups. This only separates groups cleanly if pdlist
@@ -66,12 +66,12 @@ public partial class Rservice
                 // When the Option2 group changes, the lines gathered so far are flushed as a
                 // ticket for the previous group (pt) before the current line is added. The last
                 // group is flushed after the loop.
-                if (pt != null && pd.Option2 != (int)pt)
+                if (pt != null && pd.Option2 != pt)
                 {
                     //每次换单都输出剩余未打印的数据
                     str = $"{str}{productDetails}{(pt == 0 ? Difference : $"{Difference} [A{pt}]")}" + NewLine;
                     productDetails = PreProductDetails + productDetails + dash2;
-                    var remarkLine = somethins.Remark + NewLine;
+                    var remarkLine = 打印选项.Remark + NewLine;
                     TicketCook = body + normalBody + productDetails + remarkLine;
                     try
                     {
@@ -139,7 +139,7 @@ public partial class Rservice
                 // One-by-one mode wraps each single item in its own header, separator and remark,
                 // then resets the buffer.
                 productDetails = PreProductDetails + productDetails + dash2;
-                var remarkLine = somethins.Remark + NewLine;
+                var remarkLine = 打印选项.Remark + NewLine;
                 TicketCook = body + normalBody + productDetails + remarkLine;
                 try
                 {
@@ -169,7 +169,7 @@ public partial class Rservice
         // tickets printed after the loop). When sending one failed they stay, so the same items
         // print again next time.
         if (prntype != 0 && !printFailed && (!GetConfigBool(EnumsRes.ConfigKey.PrintToFile) || GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOneByOne)))
-            打印后取消对应标记(somethins.OrderID, prntype);
+            打印后取消对应标记(打印选项.OrderID, prntype);
 
         //模式3
         if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOneByOne) == false)
@@ -179,11 +179,11 @@ public partial class Rservice
             str = $"{str}{productDetails} [A{pt}]{NewLine}";
             productDetails = PreProductDetails + productDetails + dash2;
             var people = "";
-            var remarkLine = somethins.Remark;
+            var remarkLine = 打印选项.Remark;
             // The order's Body column holds the number of people. It is appended to the remark
             // only when it is numeric.
             var Ntable = SQL_quiry1(
-                $"SELECT [Body]  FROM [Orders] where [OrderID]={somethins.OrderID}");
+                $"SELECT [Body]  FROM [Orders] where [OrderID]={打印选项.OrderID}");
             if (IsNumeric(Ntable)) remarkLine += $"人数：{Ntable}";
             TicketCook = body + normalBody + productDetails + people + $"{remarkLine}";
             str = $"{body}{normalBody}{PreProductDetails}{str}{dash2}{people}{remarkLine}{Difference} ";
@@ -241,7 +241,7 @@ public partial class Rservice
             }
 
             if (prntype != 0 && !printFailed && GetConfigBool(EnumsRes.ConfigKey.PrintToFile))
-                打印后取消对应标记(somethins.OrderID, prntype);
+                打印后取消对应标记(打印选项.OrderID, prntype);
 
             // Copies are skipped when the view service is enabled and the source printer is also
             // the target. This keeps the same device from printing the ticket twice.
@@ -299,12 +299,12 @@ public partial class Rservice
         return TProductName;
     }
 
-    public string PrintoneHistory(int orderID, EnumsRes.PrintType prntype, PrintOptions somethins, bool forceEInvoice,
+    public string PrintoneHistory(int orderID, EnumsRes.PrintType prntype, PrintOptions 打印选项, bool forceEInvoice,
         Func<string, string?, string?, bool>? 打印预览)
     {
         // Rebuilds an archived bill from the history tables. The return value is the full ticket
         // text; it is printed only when the preview callback returns false.
-        var Ticket = GetTicketHitory(somethins.OrderID);
+        var Ticket = GetTicketHitory(打印选项.OrderID);
         var Head = "";
         string? Guid = null;
         var instr = "";
@@ -318,13 +318,13 @@ public partial class Rservice
             // Returns a FacturaID only when the archived order has an invoice number above zero
             // and a non-empty InvoiceLabel. A non-empty result later selects the invoice-number
             // header.
-            invoc = $"SELECT FacturaID  FROM Orders_hitory where FacturaID={somethins.OrderID} and FacturaID>0 and DATALENGTH(InvoiceLabel)>0";
+            invoc = $"SELECT FacturaID  FROM Orders_hitory where FacturaID={打印选项.OrderID} and FacturaID>0 and DATALENGTH(InvoiceLabel)>0";
             invoc = SQL_quiry1(invoc);
         }
 
         if (!string.IsNullOrEmpty(S.TicketBAICode))
         {
-            处理票号(out Head, somethins.OrderID, out mail, out weixnO, null);
+            处理票号(out Head, 打印选项.OrderID, out mail, out weixnO, null);
         }
 
         var Printer = G.CFG_Printer;
@@ -338,10 +338,10 @@ public partial class Rservice
         var sep2 = "";
         // The NV logo command goes first, so the logo prints above the shop header that 小票抬头
         // appends to sep.
-        if (somethins.PrnTicketFootNvLogo) sep = Printer_ESC_POS.PrnNVlogo(sep) + NewLine;
+        if (打印选项.PrnTicketFootNvLogo) sep = Printer_ESC_POS.PrnNVlogo(sep) + NewLine;
         string head2_ht = null;
-        小票抬头(somethins, ref sep, ref head2_ht, Guid, null);
-        抬头客户资料(somethins, dash2, ref head2_ht, true);
+        小票抬头(打印选项, ref sep, ref head2_ht, Guid, null);
+        抬头客户资料(打印选项, dash2, ref head2_ht, true);
 
         // 发票抬头信息 解析
         try
@@ -349,12 +349,12 @@ public partial class Rservice
             // txtInvoice is colon-separated and needs at least six fields: name, CIF, field 2,
             // then field 5 followed by field 3, then phone in field 4. With fewer fields the
             // indexing throws, the catch swallows it, and InvoiceInfo keeps its previous value.
-            var kk = Ticket.txtInvoice;
-            if (!string.IsNullOrWhiteSpace(kk) && kk.Contains(":"))
+            var txtInvoice = Ticket.txtInvoice;
+            if (!string.IsNullOrWhiteSpace(txtInvoice) && txtInvoice.Contains(":"))
             {
-                var ss = kk.Split(':');
-                somethins.InvoiceInfo = $"Cliente: \r\n  " + ss[0] + "\r\n  " + "CIF: " + ss[1] + "\r\n  " + ss[2] +
-                                        "   " + ss[5] + ss[3] + "\r\n  " + "Tlf: " + ss[4] + "\r\n";
+                var fields = txtInvoice.Split(':');
+                打印选项.InvoiceInfo = $"Cliente: \r\n  " + fields[0] + "\r\n  " + "CIF: " + fields[1] + "\r\n  " + fields[2] +
+                                        "   " + fields[5] + fields[3] + "\r\n  " + "Tlf: " + fields[4] + "\r\n";
             }
         }
         catch
@@ -370,16 +370,16 @@ public partial class Rservice
         // and the number line; then the invoice number; then the bill number; otherwise the order
         // number.
         string head3_fatura;
-        if (somethins.Head != null)
+        if (打印选项.Head != null)
         {
-            head3_fatura = somethins.Head;
+            head3_fatura = 打印选项.Head;
         }
         else if (mail?.Length > 0)
         {
             timestamp = "";
             head3_fatura = "";
         }
-        else if (invoc.Length > 0 || (somethins.InvoiceInfo != null && !string.IsNullOrWhiteSpace(somethins.InvoiceInfo)))
+        else if (invoc.Length > 0 || (打印选项.InvoiceInfo != null && !string.IsNullOrWhiteSpace(打印选项.InvoiceInfo)))
         {
             head3_fatura =
                 GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourInvoicenumber) + FacturaID;
@@ -390,7 +390,7 @@ public partial class Rservice
         }
         else
         {
-            head3_fatura = GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourOrderNumber) + somethins.OrderID;
+            head3_fatura = GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourOrderNumber) + 打印选项.OrderID;
         }
 
         head3_fatura = head3_fatura?.PadRight(CN, ' ') + NewLine;
@@ -410,9 +410,9 @@ public partial class Rservice
         footLines += head2_ht;
         footLines += timestamp;
         footLines += head3_fatura;
-        if (!string.IsNullOrWhiteSpace(somethins.InvoiceInfo))
+        if (!string.IsNullOrWhiteSpace(打印选项.InvoiceInfo))
         {
-            footLines = footLines + dash2 + somethins.InvoiceInfo + dash2 + NewLine;
+            footLines = footLines + dash2 + 打印选项.InvoiceInfo + dash2 + NewLine;
         }
 
         var returnString = "";
@@ -427,8 +427,8 @@ public partial class Rservice
         returnString += NewLine;
         returnString += dash2;
         var productLineCount = 0;
-        var TDh = GetTicketDetailsHitory(somethins.OrderID);
-        foreach (var td in TDh)
+        var historyDetails = GetTicketDetailsHitory(打印选项.OrderID);
+        foreach (var td in historyDetails)
         {
             productLineCount += 1;
             returnString += $"{td.Quantity:F0}".PadRight(4, s);
@@ -491,7 +491,7 @@ public partial class Rservice
         returnString += dash2;
         // Without an invoice printer, the footer starts empty. The remark is then added once, by
         // 票脚.
-        var ticket位置 = string.IsNullOrWhiteSpace(PrinterInvoice) ? "" : "Impresion：" + PrinterInvoice + NewLine + somethins.Remark;
+        var ticket位置 = string.IsNullOrWhiteSpace(PrinterInvoice) ? "" : "Impresion：" + PrinterInvoice + NewLine + 打印选项.Remark;
         try
         {
             if (mail?.Length > 0)
@@ -504,14 +504,14 @@ public partial class Rservice
             }
             else if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketTypeImpuesto) | FacturaID.Length > 0)
             {
-                ticket位置 = 单据税率(TDh);
+                ticket位置 = 单据税率(historyDetails);
             }
         }
         catch
         {
         }
 
-        ticket位置 = 票脚(somethins, ticket位置);
+        ticket位置 = 票脚(打印选项, ticket位置);
         var totalLine =
             GetConfig(EnumsRes.ConfigKey.PrnTicketFooterTotal) +
             $"{Ticket.SubTotal.GetValueOrDefault():N2}" +
@@ -519,7 +519,7 @@ public partial class Rservice
 
         if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketFooterPericomNumber))
         {
-            var PrinterNumber = somethins.OrderID.ToString();
+            var PrinterNumber = 打印选项.OrderID.ToString();
             try
             {
                 // Shows only the last three digits of the order id, e.g. 12345 gives "345".
@@ -548,39 +548,39 @@ public partial class Rservice
         return instr;
     }
 
-    private string 抬头客户资料(PrintOptions somethins, string input2, ref string head2, bool Orders_hitory = false)
+    private string 抬头客户资料(PrintOptions 打印选项, string input2, ref string head2, bool Orders_hitory = false)
     {
-        if (somethins.CustomerInfo?.CompanyName != null && somethins.CustomerInfo.CompanyName.Length > 0)
+        if (打印选项.CustomerInfo?.CompanyName != null && 打印选项.CustomerInfo.CompanyName.Length > 0)
         {
             // A null ShipCustomerID is reported as '0', so any other value marks the order as a
             // delivery.
-            var qryShipid = $"SELECT case when ShipCustomerID is null then '0' else ShipCustomerID end  FROM {(Orders_hitory ? "Orders_hitory" : "Orders")} where OrderID={somethins.OrderID}";
+            var qryShipid = $"SELECT case when ShipCustomerID is null then '0' else ShipCustomerID end  FROM {(Orders_hitory ? "Orders_hitory" : "Orders")} where OrderID={打印选项.OrderID}";
             qryShipid = SQL_quiry1(qryShipid);
             // A phone counts as a delivery marker only when its length equals the configured
             // default delivery phone length. With that setting at 0, only an empty phone matches.
-            var hasPhone = GetConfigBool(EnumsRes.ConfigKey.PrnTicketOptionHeadAttPhone) && somethins.CustomerInfo?.Phone != null &&
-                           somethins.CustomerInfo.Phone.Length == GetConfigInt(EnumsRes.ConfigKey.CFG_ShipPhoneLength_default, 0);
-            var tkw = somethins.Remark.Contains("Forma: 外 卖") || somethins.Remark.Contains("Forma: TakeAway") ||
-                      somethins.Remark.Contains("Forma: Para llevar");
+            var hasPhone = GetConfigBool(EnumsRes.ConfigKey.PrnTicketOptionHeadAttPhone) && 打印选项.CustomerInfo?.Phone != null &&
+                           打印选项.CustomerInfo.Phone.Length == GetConfigInt(EnumsRes.ConfigKey.CFG_ShipPhoneLength_default, 0);
+            var tkw = 打印选项.Remark.Contains("Forma: 外 卖") || 打印选项.Remark.Contains("Forma: TakeAway") ||
+                      打印选项.Remark.Contains("Forma: Para llevar");
             if (qryShipid != "0" | hasPhone)
             {
-                head2 += NewLine + input2 + GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourDelivery) + somethins.CustomerInfo.CompanyName +
+                head2 += NewLine + input2 + GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourDelivery) + 打印选项.CustomerInfo.CompanyName +
                          NewLine;
                 // ShipType is only defaulted here. A value set earlier is kept.
-                if (string.IsNullOrWhiteSpace(somethins.ShipType)) somethins.ShipType = "takeaway";
+                if (string.IsNullOrWhiteSpace(打印选项.ShipType)) 打印选项.ShipType = "takeaway";
             }
             else
             {
-                head2 += NewLine + GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourCompany) + somethins.CustomerInfo.CompanyName +
+                head2 += NewLine + GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourCompany) + 打印选项.CustomerInfo.CompanyName +
                          NewLine;
-                if (string.IsNullOrWhiteSpace(somethins.ShipType)) somethins.ShipType = "inside";
+                if (string.IsNullOrWhiteSpace(打印选项.ShipType)) 打印选项.ShipType = "inside";
             }
 
-            head2 = 读取抬头信息(somethins.CustomerInfo.Address, head2);
-            head2 = 读取抬头信息(somethins.CustomerInfo.City, head2, false, ",");
-            head2 = 读取抬头信息(somethins.CustomerInfo.PostalCode, head2, true, ",");
+            head2 = 读取抬头信息(打印选项.CustomerInfo.Address, head2);
+            head2 = 读取抬头信息(打印选项.CustomerInfo.City, head2, false, ",");
+            head2 = 读取抬头信息(打印选项.CustomerInfo.PostalCode, head2, true, ",");
             // 客户号码按配置来
-            head2 = 读取抬头信息(somethins.CustomerInfo.Phone, head2, false, GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourPhone));
+            head2 = 读取抬头信息(打印选项.CustomerInfo.Phone, head2, false, GetConfig(EnumsRes.ConfigKey.PrnTicketHeadYourPhone));
         }
 
         return head2;
@@ -614,9 +614,9 @@ public partial class Rservice
         return commands;
     }
 
-    private string 票脚(PrintOptions somethins, string foot)
+    private string 票脚(PrintOptions 打印选项, string foot)
     {
-        foot += somethins.Remark;
+        foot += 打印选项.Remark;
         if (!string.IsNullOrWhiteSpace(GetConfig(EnumsRes.ConfigKey.PrnTicketFooter1)))
             foot = foot + NewLine + GetConfig(EnumsRes.ConfigKey.PrnTicketFooter1);
         if (!string.IsNullOrWhiteSpace(GetConfig(EnumsRes.ConfigKey.PrnTicketFooter2)))
@@ -631,12 +631,12 @@ public partial class Rservice
     /// Shop header priority: the configured shop lines, then an explicit Head2, then the WeChat
     /// Guid, then CompanyName. Only the first branch appends to head; the others replace head2.
     /// </summary>
-    void 小票抬头(PrintOptions somethins, ref string head, ref string head2, string? Guid, string? CompanyName)
+    void 小票抬头(PrintOptions 打印选项, ref string head, ref string head2, string? Guid, string? CompanyName)
     {
         if (!string.IsNullOrWhiteSpace(GetConfig(EnumsRes.ConfigKey.PrnTicketHead1)))
         {
             head = head + GetConfig(EnumsRes.ConfigKey.PrnTicketHead1) + NewLine;
-            head = 读取抬头信息(somethins.CompanyName2, head, true);
+            head = 读取抬头信息(打印选项.CompanyName2, head, true);
             head2 = 读取抬头信息(GetConfig(EnumsRes.ConfigKey.PrnTicketHead4Adress1), head2);
             head2 = 读取抬头信息(GetConfig(EnumsRes.ConfigKey.PrnTicketHead4Adress2), head2, true);
             head2 = 读取抬头信息(GetConfig(EnumsRes.ConfigKey.PrnTicketHead4Adress3), head2);
@@ -645,9 +645,9 @@ public partial class Rservice
             head2 = 读取抬头信息(GetConfig(EnumsRes.ConfigKey.PrnTicketHead4Adress6), head2, false, NewLine + "Tel: "); // "Phone: 
             head2 = 读取抬头信息(GetConfig(EnumsRes.ConfigKey.PrnTicketHead4Adress7), head2, false, "  Wechat: ");
         }
-        else if (somethins.Head2 != null)
+        else if (打印选项.Head2 != null)
         {
-            head2 = somethins.Head2;
+            head2 = 打印选项.Head2;
         }
         else if (Guid != null && CompanyName == null)
         {

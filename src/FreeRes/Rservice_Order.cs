@@ -89,7 +89,7 @@ namespace DORVOLIO.FreeRes
 
             var retAction = Startup.fsql.Select<ResOrderDetails>().Where(a => a.OrderID == newAddOrderQty.OrderID && a.UserCode == newAddOrderQty.UserCode).Take(1).ToList(a => a.Action);
             // A null quantity counts as zero in the subtotal.
-            var retSubtotal = Startup.fsql.Select<ResOrderDetails>().Where(a => a.OrderID == newAddOrderQty.OrderID).Where(a => a.OrderID == newAddOrderQty.OrderID).Sum(a => a.UnitPrice * (a.Quantity ?? 0));
+            var retSubtotal = Startup.fsql.Select<ResOrderDetails>().Where(a => a.OrderID == newAddOrderQty.OrderID).Sum(a => a.UnitPrice * (a.Quantity ?? 0));
             return new orderdetailsDto { Action = retAction?.FirstOrDefault(), Subtotal = retSubtotal };
         }
 
@@ -98,8 +98,7 @@ namespace DORVOLIO.FreeRes
             var id = Startup.fsql.Select<ResOrders>().Where(a => a.OrderID == orderID).ToList(a => new { a.ShipCustomerID, a.CustomerID }).FirstOrDefault();
             // A delivery phone stored in ShipCustomerID takes precedence. Otherwise the customer
             // is matched by CustomerID.
-            var ret = Startup.fsql.Select<ResCustomersLite>().WhereIf(!string.IsNullOrWhiteSpace(id.ShipCustomerID), a => a.Phone == id.ShipCustomerID).WhereIf(string.IsNullOrWhiteSpace(id.ShipCustomerID), a => a.CustomerID == id.CustomerID).ToOne();
-            return ret;
+            return Startup.fsql.Select<ResCustomersLite>().WhereIf(!string.IsNullOrWhiteSpace(id.ShipCustomerID), a => a.Phone == id.ShipCustomerID).WhereIf(string.IsNullOrWhiteSpace(id.ShipCustomerID), a => a.CustomerID == id.CustomerID).ToOne();
         }
 
         public static string Chr(int AsciiCode)
@@ -111,18 +110,18 @@ namespace DORVOLIO.FreeRes
         /// Prints one ticket per pending action and optionally copies the text to the
         /// cooking-station printer. If nothing was pending, a plain cook ticket is printed instead.
         /// </summary>
-        public async Task<string> PrintAuto(int SQL_OrderID, string ticket_txt, PrintOptions somethins, Func<string, string, string, bool> 打印预览, Action<int> onRefresh)
+        public async Task<string> PrintAuto(int SQL_OrderID, string ticket_txt, PrintOptions 打印选项, Func<string, string, string, bool> 打印预览, Action<int> onRefresh)
         {
 
             DORVOLIO.Models.Restaurant.ResCustomersLite customerInfo = GetCustomerInfo(SQL_OrderID);
-            somethins.CustomerInfo = customerInfo;
+            打印选项.CustomerInfo = customerInfo;
 
             var res = GetTicketActions(SQL_OrderID);
 
             bool is_print = false;
             foreach (var action in res)
             {
-                ticket_txt += PrintoneBig(action.ToPrintTypeEnum(), somethins, 打印预览);
+                ticket_txt += PrintoneBig(action.ToPrintTypeEnum(), 打印选项, 打印预览);
                 is_print = true;
             }
             // =================== copy to CookingStation =====================
@@ -142,7 +141,7 @@ namespace DORVOLIO.FreeRes
                 }
             }
             if (!is_print)
-                ticket_txt = await Printone(SQL_OrderID, EnumsRes.PrintType.CookTicket, somethins, false, 打印预览);
+                ticket_txt = await Printone(SQL_OrderID, EnumsRes.PrintType.CookTicket, 打印选项, false, 打印预览);
 
             onRefresh?.Invoke(SQL_OrderID);
 

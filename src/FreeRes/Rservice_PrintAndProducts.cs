@@ -19,11 +19,11 @@ namespace DORVOLIO.FreeRes
         /// 按照日期打印日报。
         /// </summary>
         /// <param name="prntype">打印机类型，一般打印到收据打印机。</param>
-        /// <param name="somethins">打印选项，意义不大。</param>
+        /// <param name="打印选项">打印选项，意义不大。</param>
         /// <param name="orderDate1">哪一天。</param>
         /// <param name="打印预览">打印预览动作。</param>
         /// <returns>日报文本。</returns>
-        public string PrintDayReport(EnumsRes.PrintType prntype, PrintOptions somethins, DateTime orderDate1, Func<string, string, string, bool> 打印预览)
+        public string PrintDayReport(EnumsRes.PrintType prntype, PrintOptions 打印选项, DateTime orderDate1, Func<string, string, string, bool> 打印预览)
         {
             ReportOptions 报表选项 = new ReportOptions
             {
@@ -58,7 +58,7 @@ namespace DORVOLIO.FreeRes
             string ticket_txt4 = "";
             string ticket_txt5 = "";
             string ticket_txt6 = "";
-            小票抬头(somethins, ref ticket_txt, ref ticket_txt2, ticket_txt5, ticket_txt6);
+            小票抬头(打印选项, ref ticket_txt, ref ticket_txt2, ticket_txt5, ticket_txt6);
 
             string orderDate = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
 
@@ -66,9 +66,9 @@ namespace DORVOLIO.FreeRes
             ticket_txtx = "Fecha: " + orderDate;
 
             ticket_txtx = ticket_txtx.PadRight(PrinterLineWords, ' ') + Environment.NewLine;
-            if (somethins.Head != null)
+            if (打印选项.Head != null)
             {
-                ticket_txt4 = somethins.Head;
+                ticket_txt4 = 打印选项.Head;
             }
 
             ticket_txt4 = ticket_txt4.PadRight(PrinterLineWords, ' ') + Environment.NewLine;
@@ -78,9 +78,9 @@ namespace DORVOLIO.FreeRes
             ticket_txt3 += ticket_txt2;
             ticket_txt3 += ticket_txtx;
             ticket_txt3 += ticket_txt4;
-            if (!string.IsNullOrWhiteSpace(somethins.InvoiceInfo))
+            if (!string.IsNullOrWhiteSpace(打印选项.InvoiceInfo))
             {
-                ticket_txt3 += line + somethins.InvoiceInfo + line + Environment.NewLine;
+                ticket_txt3 += line + 打印选项.InvoiceInfo + line + Environment.NewLine;
             }
 
             // 订单详情
@@ -89,8 +89,8 @@ namespace DORVOLIO.FreeRes
             // The invoice column takes what the 23-character date and 10-character subtotal leave:
             // 15 characters on a 48-wide printer, and none on a printer narrower than 33, such as
             // a half-width one of 24.
-            int invoceChars = Math.Max(0, PrinterLineWords - 23 - 10);
-            detailsHeader += "Fecha ".PadRight(23, fillChar); detailsHeader += "Factura ".PadRight(invoceChars, fillChar);
+            int invoiceChars = Math.Max(0, PrinterLineWords - 23 - 10);
+            detailsHeader += "Fecha ".PadRight(23, fillChar); detailsHeader += "Factura ".PadRight(invoiceChars, fillChar);
             detailsHeader += "Subtotal".PadLeft(10, fillChar); detailsHeader += Environment.NewLine;
 
             detailsHeader += line;
@@ -103,28 +103,28 @@ namespace DORVOLIO.FreeRes
                 // Width is measured in bytes of the system encoding so that multibyte characters,
                 // which take more room on the printer, are counted as they print.
                 int invlen = System.Text.Encoding.Default.GetByteCount(inv);
-                if (invlen > invoceChars)
+                if (invlen > invoiceChars)
                 {
                     // Over-long numbers are cut to the column's byte width. A multibyte character
                     // split by the cut decodes as '?', which is then blanked out.
-                    char[] dt1 = System.Text.Encoding.Default.GetChars(System.Text.Encoding.Default.GetBytes(inv), 0, invoceChars);
-                    inv = new string(dt1).Replace("?", " ");
+                    char[] charBuffer = System.Text.Encoding.Default.GetChars(System.Text.Encoding.Default.GetBytes(inv), 0, invoiceChars);
+                    inv = new string(charBuffer).Replace("?", " ");
                 }
                 else
                 {
-                    string guanjian = "";
+                    string pad = "";
                     try
                     {
                         // Pads to the column width, so a number of exactly that width gets no
                         // padding.
-                        guanjian = guanjian.PadRight(invoceChars - invlen, fillChar);
+                        pad = pad.PadRight(invoiceChars - invlen, fillChar);
 
                     }
                     catch
                     {
                         try
                         {
-                            guanjian = guanjian.PadRight(invoceChars - invlen, fillChar);
+                            pad = pad.PadRight(invoiceChars - invlen, fillChar);
 
                         }
                         catch
@@ -134,7 +134,7 @@ namespace DORVOLIO.FreeRes
                         }
                     }
 
-                    inv += guanjian;
+                    inv += pad;
                 }
                 details += inv;
 
@@ -144,7 +144,7 @@ namespace DORVOLIO.FreeRes
             details += line;
 
             // 小票环脚
-            string footer = 票脚(somethins, "");
+            string footer = 票脚(打印选项, "");
 
             string 汇总 = "";
             if (GetConfigBool(EnumsRes.ConfigKey.PrintOrder_Total_StaticIVA) == true)
@@ -267,7 +267,7 @@ namespace DORVOLIO.FreeRes
                 // A miniFace of 100 forces the direct invoice path, so the default call always
                 // assigns a FacturaID when the order has none and never a delivery note.
                 if (miniFace == 100) visa = true;
-                int? isgned = null;
+                int? existingFacturaID = null;
 
                 bool isInvoiceII = false;
 
@@ -279,7 +279,7 @@ namespace DORVOLIO.FreeRes
                         isInvoiceII = true;
                         // In printed second-invoice mode an existing invoice counts only when it
                         // also carries a label.
-                        isgned = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
+                        existingFacturaID = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
                                                 .Where(a => a.OrderID == OrderID && a.FacturaID > 0 && a.InvoiceLabel.Length > 0)
                                                 .First(a => a.FacturaID);
                         strInvoiceII = SQL_quiry1("SELECT kevalue FROM configWeb where keyname = 'InvoiceIILabel'");
@@ -290,21 +290,21 @@ namespace DORVOLIO.FreeRes
                     }
                     else
                     {
-                        isgned = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
+                        existingFacturaID = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
                                                 .Where(a => a.OrderID == OrderID && a.FacturaID > 0)
                                                 .First(a => a.FacturaID);
                     }
                 }
                 else
                 {
-                    isgned = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
+                    existingFacturaID = Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>()
                                             .Where(a => a.OrderID == OrderID && a.FacturaID > 0)
                                             .First(a => a.FacturaID);
                 }
 
                 if (visa)
                 {
-                    if (!isgned.HasValue)
+                    if (!existingFacturaID.HasValue)
                     {
                         // The next invoice number is the largest existing FacturaID plus one, or 1
                         // on an empty table. It is computed inside the UPDATE statement itself
@@ -334,7 +334,7 @@ namespace DORVOLIO.FreeRes
 
                 // Numbers are assigned at most once: an order that already has a delivery note or
                 // an invoice returns false and keeps its numbers.
-                if (!AlbaranOld.HasValue && !isgned.HasValue)
+                if (!AlbaranOld.HasValue && !existingFacturaID.HasValue)
                 {
                     decimal TodayBill = Convert.ToDecimal(SQL_quiry1(@"SELECT   case when sum( SubTotal)is null then 0 else sum( SubTotal) end FROM Orders where ([Status]='结账中' or [Status]='已结账') and CONVERT(varchar(100), RequiredDate, 23) =CONVERT(varchar(100), GETDATE (), 23)"));
                     decimal TodayFacBill = Convert.ToDecimal(SQL_quiry1(@"SELECT  case when sum( SubTotal)is null then 0 else sum( SubTotal) end   FROM Orders where ([Status]='结账中' or [Status]='已结账') and FacturaID<>0 and CONVERT(varchar(100), RequiredDate, 23) =CONVERT(varchar(100), GETDATE (), 23)"));
@@ -343,13 +343,13 @@ namespace DORVOLIO.FreeRes
                     // number, as a percentage: 300 invoiced out of 1,000 gives 30. When nothing
                     // has been sold today the divisor is zero, the division throws, and the outer
                     // catch turns that into false with no number assigned.
-                    decimal cacl = (TodayFacBill / TodayBill) * 100;
+                    decimal invoicedPercent = (TodayFacBill / TodayBill) * 100;
 
                     // An invoice number is assigned only while the day's invoiced share is below
                     // miniFace; at or above it the order gets a delivery-note number instead. With
                     // the default of 100 this branch is never reached, because visa has already
                     // been forced to true and handled above.
-                    if (cacl < miniFace)
+                    if (invoicedPercent < miniFace)
                     {
                         int newFID = 1 + Startup.fsql.Select<DORVOLIO.Models.Restaurant.ResOrders>().Max(a => a.FacturaID ?? 0);
 
@@ -517,18 +517,18 @@ namespace DORVOLIO.FreeRes
         /// <param name="searchWithPrix">前缀匹配。</param>
         public List<ResProducts> GetProducts(bool enablePhoto, int? EditCategoryID, string search, bool searchWithPrix)
         {
-            List<ResProducts> RoomTypeList = Startup.fsql.Select<ResProducts>()
+            List<ResProducts> products = Startup.fsql.Select<ResProducts>()
                     .Include(a => a.resCategories)
-                    .WhereIf(EditCategoryID != null && (int)EditCategoryID != -1, a => a.CategoryID == EditCategoryID)
+                    .WhereIf(EditCategoryID != null && EditCategoryID != -1, a => a.CategoryID == EditCategoryID)
                     .WhereIf(!string.IsNullOrWhiteSpace(search) && !searchWithPrix, a => a.UserCode.Contains(search) || a.ProductName.Contains(search) || a.ProductName2.Contains(search))  // 模糊匹配
                     .WhereIf(!string.IsNullOrWhiteSpace(search) && searchWithPrix, a => a.UserCode.StartsWith(search) || a.ProductName.StartsWith(search) || a.ProductName2.StartsWith(search)) // 前缀匹配
                     .OrderBy(a => a.resCategories.PrintGroup).OrderBy(a => a.resCategories.CategoryID).OrderBy(a => a.UserCode.Length).OrderBy(a => a.UserCode)
                     .ToList();
 
             // 不需要图片时去除图片二进制减少数据大小
-            if (!enablePhoto) RoomTypeList.ForEach(a => a.Picture = "");
+            if (!enablePhoto) products.ForEach(a => a.Picture = "");
 
-            return RoomTypeList;
+            return products;
         }
         /// <summary>
         /// 货物数量。
@@ -560,24 +560,24 @@ namespace DORVOLIO.FreeRes
 
             if (_reportOptions.IsReportHistory)
             {
-                List<ResReport> ResReportTuiJian = LoadReportHistory(out List<string> IvaDetalles, _reportOptions);
+                List<ResReport> res = LoadReportHistory(out List<string> ListEInvoiceUUID, _reportOptions);
                 return new ResReportFull
                 {
                     报表类型 = _reportOptions.IsReportHistoryByDay ? 报表类型.历史报表每日 : 报表类型.历史报表集合,
-                    ResReport = ResReportTuiJian,
-                    ResReportTotal = new List<ResReportTotal> { ReportTotal(ResReportTuiJian) },
-                    IvaDetalles = 处理IvaDetalles(IvaDetalles),
+                    ResReport = res,
+                    ResReportTotal = new List<ResReportTotal> { ReportTotal(res) },
+                    IvaDetalles = 处理IvaDetalles(ListEInvoiceUUID),
                 };
             }
             else
             {
-                List<ResReport> ResReportTuiJian = LoadReportDay(out List<string> IvaDetalles, _reportOptions);
+                List<ResReport> res = LoadReportDay(out List<string> ListEInvoiceUUID, _reportOptions);
                 return new ResReportFull
                 {
                     报表类型 = 报表类型.今日营业额,
-                    ResReport = ResReportTuiJian,
-                    ResReportTotal = new List<ResReportTotal> { ReportTotal(ResReportTuiJian) },
-                    IvaDetalles = 处理IvaDetalles(IvaDetalles),
+                    ResReport = res,
+                    ResReportTotal = new List<ResReportTotal> { ReportTotal(res) },
+                    IvaDetalles = 处理IvaDetalles(ListEInvoiceUUID),
                 };
             }
         }
