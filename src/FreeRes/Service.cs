@@ -638,8 +638,6 @@ namespace DORVOLIO.FreeRes
 
                 string data_str = JsonConvert.SerializeObject(datas, setting);
 
-                string json = JsonConvert.SerializeObject(datas, setting2);
-
                 string result = await Verification(data_str);
 
                 TicketBAI.VerificationRespone result_ = JsonConvert.DeserializeObject<TicketBAI.VerificationRespone>(result);
@@ -651,7 +649,7 @@ namespace DORVOLIO.FreeRes
                         ErrorDescripcion = "La autenticación falló, verifique la configuración. 验证失败,请检查设置."
                     };
                 }
-                json = JsonConvert.SerializeObject(result_, Formatting.Indented);
+                string json = JsonConvert.SerializeObject(result_, Formatting.Indented);
                 Console.WriteLine(json.Orange());
                 return result_;
             }
