@@ -23,13 +23,13 @@ public partial class Rservice
     /// </summary>
     public string PrintoneBig(EnumsRes.PrintType prntype, PrintOptions 打印选项, Func<string, string?, string?, bool>? 打印预览)
     {
-        var FootNvLogo = "";
+        var previewText = "";
         var str = "";
         var Printer = G.CFG_Printer;
         var CN = 48;
         // May replace Printer and CN (the characters per line) for the print type, and returns the
-        // footer label in Difference.
-        选择打印机(prntype, false, out var Difference, ref Printer, ref CN);
+        // footer label in PrintTypeStr.
+        选择打印机(prntype, false, out var PrintTypeStr, ref Printer, ref CN);
         var dash = "=".PadRight(CN, '=') + NewLine;
         var dash2 = "-".PadRight(CN, '-') + NewLine;
 
@@ -69,18 +69,18 @@ public partial class Rservice
                 if (pt != null && pd.Option2 != pt)
                 {
                     //每次换单都输出剩余未打印的数据
-                    str = $"{str}{productDetails}{(pt == 0 ? Difference : $"{Difference} [A{pt}]")}" + NewLine;
+                    str = $"{str}{productDetails}{(pt == 0 ? PrintTypeStr : $"{PrintTypeStr} [A{pt}]")}" + NewLine;
                     productDetails = PreProductDetails + productDetails + dash2;
                     var remarkLine = 打印选项.Remark + NewLine;
                     TicketCook = body + normalBody + productDetails + remarkLine;
                     try
                     {
                         // When PrintToFile is off, the ticket text is only collected into
-                        // FootNvLogo for the preview. It goes to the printer only when PrintToFile
+                        // previewText for the preview. It goes to the printer only when PrintToFile
                         // is on.
                         if (!GetConfigBool(EnumsRes.ConfigKey.PrintToFile))
                         {
-                            FootNvLogo += $"{TicketCook}{Difference}{(pt == 0 ? "" : $" [A{pt}]")}{NewLine}{NewLine}";
+                            previewText += $"{TicketCook}{PrintTypeStr}{(pt == 0 ? "" : $" [A{pt}]")}{NewLine}{NewLine}";
                         }
                         else
                         {
@@ -88,7 +88,7 @@ public partial class Rservice
                             Printer_ESC_POS.PrnTicket(null, null, null, null,
                                 body + normalBody + productDetails + remarkLine, printer, "9100", false, false,
                                 GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1,
-                                $"{Difference}{(pt == 0 ? "" : $" [A{pt}]")}");
+                                $"{PrintTypeStr}{(pt == 0 ? "" : $" [A{pt}]")}");
 
                             // PrnTicketCount is the total number of tickets. For example, 3 gives
                             // the original plus two marked "<Copia>"; 0 or 1 prints just the
@@ -98,7 +98,7 @@ public partial class Rservice
                                     Printer_ESC_POS.PrnTicket(null, null, null, null,
                                         body + normalBody + productDetails + remarkLine, printer, "9100", false, false,
                                         GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1,
-                                        $"{Difference}{(pt == 0 ? "" : $" [A{pt}]")} <Copia>"); //厨单Copy打印
+                                        $"{PrintTypeStr}{(pt == 0 ? "" : $" [A{pt}]")} <Copia>"); //厨单Copy打印
                         }
                     }
                     catch
@@ -145,14 +145,14 @@ public partial class Rservice
                 {
                     if (!GetConfigBool(EnumsRes.ConfigKey.PrintToFile))
                     {
-                        FootNvLogo += TicketCook;
+                        previewText += TicketCook;
                     }
                     else
                     {
                         Printer_ESC_POS.PrnTicket(null, null, null, null, body + normalBody + productDetails + remarkLine,
                             Printer,
                             "9100", false, false, GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1,
-                            Difference); //厨单Copy打印
+                            PrintTypeStr); //厨单Copy打印
                     }
                 }
                 catch
@@ -186,15 +186,15 @@ public partial class Rservice
                 $"SELECT [Body]  FROM [Orders] where [OrderID]={打印选项.OrderID}");
             if (IsNumeric(Ntable)) remarkLine += $"人数：{Ntable}";
             TicketCook = body + normalBody + productDetails + people + $"{remarkLine}";
-            str = $"{body}{normalBody}{PreProductDetails}{str}{dash2}{people}{remarkLine}{Difference} ";
+            str = $"{body}{normalBody}{PreProductDetails}{str}{dash2}{people}{remarkLine}{PrintTypeStr} ";
             try
             {
                 if (!GetConfigBool(EnumsRes.ConfigKey.PrintToFile))
                 {
                     if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookOption2))
                     {
-                        FootNvLogo += $"{TicketCook}{Difference} [A{pt}]{NewLine}{NewLine}";
-                        打印预览.Invoke(FootNvLogo, null, "-厨单END-");
+                        previewText += $"{TicketCook}{PrintTypeStr} [A{pt}]{NewLine}{NewLine}";
+                        打印预览.Invoke(previewText, null, "-厨单END-");
                         return str;
                     }
 
@@ -202,14 +202,14 @@ public partial class Rservice
                     // twice, matching the extra copy printed below.
                     if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketCookPrintII) && Printer == G.CFG_PrinterCook)
                     {
-                        打印预览.Invoke($"{TicketCook}{NewLine}{Difference}-厨单复制打印到厨单打印机II-{NewLine}{TicketCook}", null, null); //厨房單 
+                        打印预览.Invoke($"{TicketCook}{NewLine}{PrintTypeStr}-厨单复制打印到厨单打印机II-{NewLine}{TicketCook}", null, null); //厨房單 
                     }
                     else
                     {
-                        打印预览.Invoke($"{TicketCook}{NewLine}{Difference}", null, null); //厨房單 
+                        打印预览.Invoke($"{TicketCook}{NewLine}{PrintTypeStr}", null, null); //厨房單 
                     }
 
-                    return $"{body}{normalBody}{str}{productDetails}{people}{remarkLine}{Difference} [A{pt}]";
+                    return $"{body}{normalBody}{str}{productDetails}{people}{remarkLine}{PrintTypeStr} [A{pt}]";
                 }
             }
             catch
@@ -221,23 +221,23 @@ public partial class Rservice
                 var printer = pt == 0 ? Printer : GetConfig($"PrinterA{pt}");
                 Printer_ESC_POS.PrnTicket(null, null, null, null, body + normalBody + productDetails + remarkLine, printer,
                     "9100", false, false, GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1,
-                    $"{Difference}{(pt == 0 ? "" : $" [A{pt}]")}"); //厨单Copy打印
+                    $"{PrintTypeStr}{(pt == 0 ? "" : $" [A{pt}]")}"); //厨单Copy打印
                 if (GetConfigInt(EnumsRes.ConfigKey.PrnTicketCount, 0) > 1)
                     for (var i = 0; i < GetConfigInt(EnumsRes.ConfigKey.PrnTicketCount, 0) - 1; i++)
                         Printer_ESC_POS.PrnTicket(null, null, null, null, body + normalBody + productDetails + remarkLine,
                             printer, "9100", false, false, GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1,
-                            $"{Difference}{(pt == 0 ? "" : $" [A{pt}]")} <Copia>"); //厨单Copy打印
+                            $"{PrintTypeStr}{(pt == 0 ? "" : $" [A{pt}]")} <Copia>"); //厨单Copy打印
             }
             else
             {
                 Printer_ESC_POS.PrnTicket(null, null, null, null, body + normalBody + productDetails + remarkLine, Printer,
-                    "9100", false, false, GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1, Difference); //厨单Copy打印
+                    "9100", false, false, GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1, PrintTypeStr); //厨单Copy打印
                 if (GetConfigInt(EnumsRes.ConfigKey.PrnTicketCount, 0) > 1)
                     for (var i = 0; i < GetConfigInt(EnumsRes.ConfigKey.PrnTicketCount, 0) - 1; i++)
                         Printer_ESC_POS.PrnTicket(null, null, null, null, body + normalBody + productDetails + remarkLine,
                             Printer,
                             "9100", false, false, GetConfigBool(EnumsRes.ConfigKey.PrnTicketFootPrnkey), 1,
-                            $"{Difference} <Copia>"); //厨单Copy打印
+                            $"{PrintTypeStr} <Copia>"); //厨单Copy打印
             }
 
             if (prntype != 0 && !printFailed && GetConfigBool(EnumsRes.ConfigKey.PrintToFile))
@@ -275,9 +275,9 @@ public partial class Rservice
         }
         else
         {
-            if (打印预览.Invoke(FootNvLogo, null, null))
+            if (打印预览.Invoke(previewText, null, null))
             {
-                return FootNvLogo;
+                return previewText;
             }
         }
 
@@ -406,13 +406,13 @@ public partial class Rservice
         }
 
         
-        var footLines = dash;
-        footLines += head2_ht;
-        footLines += timestamp;
-        footLines += head3_fatura;
+        var headLines = dash;
+        headLines += head2_ht;
+        headLines += timestamp;
+        headLines += head3_fatura;
         if (!string.IsNullOrWhiteSpace(打印选项.InvoiceInfo))
         {
-            footLines = footLines + dash2 + 打印选项.InvoiceInfo + dash2 + NewLine;
+            headLines = headLines + dash2 + 打印选项.InvoiceInfo + dash2 + NewLine;
         }
 
         var returnString = "";
@@ -491,7 +491,7 @@ public partial class Rservice
         returnString += dash2;
         // Without an invoice printer, the footer starts empty. The remark is then added once, by
         // 票脚.
-        var ticket位置 = string.IsNullOrWhiteSpace(PrinterInvoice) ? "" : "Impresion：" + PrinterInvoice + NewLine + 打印选项.Remark;
+        var footer = string.IsNullOrWhiteSpace(PrinterInvoice) ? "" : "Impresion：" + PrinterInvoice + NewLine + 打印选项.Remark;
         try
         {
             if (mail?.Length > 0)
@@ -500,18 +500,18 @@ public partial class Rservice
                 // A bill with mail data replaces the footer with its own header, the weixnO text
                 // and a QR code of the mail value. This skips the tax summary.
                 Head = Head + Printer_ESC_POS.QrCode(mail, 7, 0, 2, 0) + "\r\n\r\n";
-                ticket位置 = Head;
+                footer = Head;
             }
             else if (GetConfigBool(EnumsRes.ConfigKey.PrnTicketTypeImpuesto) | FacturaID.Length > 0)
             {
-                ticket位置 = 单据税率(historyDetails);
+                footer = 单据税率(historyDetails);
             }
         }
         catch
         {
         }
 
-        ticket位置 = 票脚(打印选项, ticket位置);
+        footer = 票脚(打印选项, footer);
         var totalLine =
             GetConfig(EnumsRes.ConfigKey.PrnTicketFooterTotal) +
             $"{Ticket.SubTotal.GetValueOrDefault():N2}" +
@@ -533,7 +533,7 @@ public partial class Rservice
             }
         }
 
-        instr = sep2 + footLines + returnString + totalLine + NewLine + ticket位置;
+        instr = sep2 + headLines + returnString + totalLine + NewLine + footer;
         // A true return from the preview callback means it handled the output, so nothing goes to
         // the printer.
         if (打印预览.Invoke(instr, PrinterInvoice, null))
@@ -542,7 +542,7 @@ public partial class Rservice
         }
         else
         {
-            Printer_ESC_POS.PrnTicket(sep2, footLines, returnString, totalLine, ticket位置, Printer, "9100", true, true, false, 0, null);
+            Printer_ESC_POS.PrnTicket(sep2, headLines, returnString, totalLine, footer, Printer, "9100", true, true, false, 0, null);
         }
 
         return instr;

@@ -52,35 +52,35 @@ namespace DORVOLIO.FreeRes
             line0 = line0.PadRight(PrinterLineWords, '=') + Environment.NewLine;
             string line = "-";
             line = line.PadRight(PrinterLineWords, '-') + Environment.NewLine;
-            string ticket_txt = "";
-            string ticket_txt2 = "";
-            string ticket_txtx;
-            string ticket_txt4 = "";
-            string ticket_txt5 = "";
-            string ticket_txt6 = "";
-            小票抬头(打印选项, ref ticket_txt, ref ticket_txt2, ticket_txt5, ticket_txt6);
+            string head = "";
+            string head2 = "";
+            string dateLine;
+            string headLine = "";
+            string guid = "";
+            string companyName = "";
+            小票抬头(打印选项, ref head, ref head2, guid, companyName);
 
             string orderDate = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
 
-            ticket_txt2 = ticket_txt2.PadRight(PrinterLineWords, ' ') + Environment.NewLine + Environment.NewLine;
-            ticket_txtx = "Fecha: " + orderDate;
+            head2 = head2.PadRight(PrinterLineWords, ' ') + Environment.NewLine + Environment.NewLine;
+            dateLine = "Fecha: " + orderDate;
 
-            ticket_txtx = ticket_txtx.PadRight(PrinterLineWords, ' ') + Environment.NewLine;
+            dateLine = dateLine.PadRight(PrinterLineWords, ' ') + Environment.NewLine;
             if (打印选项.Head != null)
             {
-                ticket_txt4 = 打印选项.Head;
+                headLine = 打印选项.Head;
             }
 
-            ticket_txt4 = ticket_txt4.PadRight(PrinterLineWords, ' ') + Environment.NewLine;
+            headLine = headLine.PadRight(PrinterLineWords, ' ') + Environment.NewLine;
 
-            string ticket_txt3 = line0;
+            string header = line0;
 
-            ticket_txt3 += ticket_txt2;
-            ticket_txt3 += ticket_txtx;
-            ticket_txt3 += ticket_txt4;
+            header += head2;
+            header += dateLine;
+            header += headLine;
             if (!string.IsNullOrWhiteSpace(打印选项.InvoiceInfo))
             {
-                ticket_txt3 += line + 打印选项.InvoiceInfo + line + Environment.NewLine;
+                header += line + 打印选项.InvoiceInfo + line + Environment.NewLine;
             }
 
             // 订单详情
@@ -164,7 +164,7 @@ namespace DORVOLIO.FreeRes
             汇总 += "Base      " + 格式化金额(日报数据.ResReportTotal.First().SubTotal * 100 / (100 + iva)) + Environment.NewLine;
             汇总 += "TOTAL     " + 格式化金额(日报数据.ResReportTotal.First().SubTotal) + Environment.NewLine;
 
-            ticket_txts = ticket_txt + ticket_txt3 + details + 汇总 + Environment.NewLine + footer;
+            ticket_txts = head + header + details + 汇总 + Environment.NewLine + footer;
 
             // 打印预览
             bool success = 打印预览(ticket_txts, null, null);
@@ -174,7 +174,7 @@ namespace DORVOLIO.FreeRes
             if (!success)
             {
                 // 打印
-                DORVOLIO.Services.Printer_ESC_POS.PrnTicket(ticket_txt, ticket_txt3, details, 汇总, footer, Printer, "9100", true, true, false, 0, null);
+                DORVOLIO.Services.Printer_ESC_POS.PrnTicket(head, header, details, 汇总, footer, Printer, "9100", true, true, false, 0, null);
             }
             return ticket_txts;
         }
